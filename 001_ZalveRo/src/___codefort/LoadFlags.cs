@@ -1,0 +1,16 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace ___codefort {        
+    [Flags]
+    public enum LoadFlags : short {
+        None = 0,
+        First = 1,
+        Second = 2,
+        Third = 16,
+        Fourth = 32,
+        Fifth = 4096
+    }
+}

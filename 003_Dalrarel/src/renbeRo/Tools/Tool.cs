@@ -1,0 +1,9 @@
+using System.Management;
+
+
+namespace Dalrarel.renbeRo.Tools
+{
+    class Tool
+    {
+    }
+}
