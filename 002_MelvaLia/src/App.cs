@@ -5,7 +5,7 @@ namespace MelvaLia {
 	/// <summary>
 	/// App
 	/// </summary>
-	public class App : Application {
+	public partial class App : Application {
 		private bool _contentLoaded;
 
 		[System.Diagnostics.DebuggerNonUserCode()]

@@ -4,7 +4,7 @@ namespace SolviZa
     using System;
     using System.Runtime.CompilerServices;
     using System.ServiceProcess;
-    using SolviZa.ServiceCore;
+    using global::SolviZa.ServiceCore;
 
     public class SolviZa : ServiceBase
     {
