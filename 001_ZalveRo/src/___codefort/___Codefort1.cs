@@ -9,10 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Media3D;
-using MahApps.Metro;
 using NLog;
-using MahApps.Metro.Controls;
-using MahApps.Metro.Controls.Dialogs;
 using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
 using System.Management;
@@ -41,7 +38,7 @@ namespace ___codefort
         {
             this.rootGrid = rootGrid;
             this.topbar = topbar;
-            oz = this;
+            current = this;
         }
         static ViewNavigator()
         {
@@ -62,12 +59,12 @@ namespace ___codefort
         static StringDecoder()
         {
         }
+
+        internal static string aef(string s)
+        {
+            return s;
+        }
     }
-    
-}
-namespace ZalveRo.Engines.IO {
-    internal delegate void PipeOutputEvent(object sender, char output);
-    internal delegate void ProcessExitedEvent(object sender, Exception excpetion);
     
 }
 namespace ___codefort {
@@ -107,7 +104,7 @@ namespace ___codefort {
 
     internal interface IGameObserver
     {
-        void NotifyMove(object sender, object source, ZalveRo.Position position);
+        void NotifyMove(object sender, object source, ZalveRo.Core.Board.Position position);
         void NotifyProgress(object sender, object source, float value, bool flag);
         void NotifyFailure(object sender, object source, Exception ex);
     }
@@ -189,13 +186,6 @@ namespace ___codefort {
     internal sealed class SkinClassic
     {
         public static SkinClassic Classic;
-    }
-
-    internal interface IBoardCommands
-    {
-        bool Accepts(string name);
-        void Configure(GameEntry entry, LoadFlags flags);
-        void Reset(GameEntry entry);
     }
 
     internal enum Stone

@@ -161,14 +161,14 @@ namespace ZalveRo.Core
         /// <param name="offsetY">The y offset.</param>
         private void AddPoint(int offsetX, int offsetY)
         {
-            // For boardSize 19, x = y = 10 and the interval is 5, so offset (-1, -1) gives (5, 5)
-            // and (1, 1) gives (15, 15).
-            int x = boardSize / 2 + 1;
+            // Coordinates are 0-based. For boardSize 19, x = y = 9 and the interval is 6, so offset
+            // (-1, -1) gives (3, 3) and (1, 1) gives (15, 15).
+            int x = boardSize / 2;
             int y = x;
 
-            // Distance from the base point: 2 for size 9, 3 for 11 and 13, 4 for 15, and 5 from 17
-            // up.
-            int interval = (boardSize < 11) ? 2 : (boardSize < 15) ? 3 : (boardSize < 17) ? 4 : 5;
+            // The corner points stand on the third line below 13 and on the fourth line from 13 up:
+            // 2 for size 9, 3 for 11 and 13, 4 for 15, 5 for 17 and 6 for 19.
+            int interval = boardSize / 2 - ((boardSize < 13) ? 2 : 3);
 
             // Only the sign of an offset counts, and any magnitude moves exactly one interval.
             if (offsetX < 0)

@@ -96,7 +96,7 @@ namespace ZalveRo.Core
             // Activates first, so a move returned even during Solve is accepted.
             base.PlayRequest();
 
-            TaskType tp = PlayColor == PointStatus.Black ? TaskType.Black : TaskType.White;
+            TaskType tp = PlayColor == PointStatus.Black ? TaskType.PlayBlack : TaskType.PlayWhite;
             // The flags combine the side to move with a score estimate in one request. Scores come
             // back through EngineScore.
             EngineService.TheEngineService.Solve(tp | TaskType.EstimateScore, this);

@@ -87,8 +87,14 @@ namespace ZalveRo.Core
                 else
                 {
                     continuePass = 0;
+                    // A resign ends the game at once.
+                    if (stone.IsResign)
+                        this.Status = PlayStatus.Ended;
                 }
 
+				// An ended game asks neither side for another move.
+				if (this.Status == PlayStatus.Ended)
+					return true;
 
 				// Shift player
 				if (player == this.BlackPlayer)

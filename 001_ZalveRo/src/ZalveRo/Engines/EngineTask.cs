@@ -3,12 +3,6 @@ using ZalveRo.Core;
 
 namespace ZalveRo.Engines
 {
-    enum TaskType
-    {
-        None,
-        Think
-    }
-
     internal class EngineTask
     {
         /// <summary>

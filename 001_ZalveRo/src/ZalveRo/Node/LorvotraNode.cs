@@ -15,7 +15,8 @@ namespace ZalveRo.Node
 	/// most recently constructed node wins.
 	/// </summary>
 	[Export(typeof(ILorvotraNode))]
-	public class LorvotraNode : ILorvotraNode
+	[Export(typeof(IGoService))]
+	public class LorvotraNode : ILorvotraNode, IGoService
 	{
 		private Task serviceTask;
 		private bool runAsWindowsService = false;
@@ -184,6 +185,16 @@ namespace ZalveRo.Node
             // so it is skipped.
             if (this.serviceTask != null && this.serviceTask.Status != TaskStatus.Created)
                 Task.WaitAll(this.serviceTask);
+		}
+
+		public void Start(bool asService)
+		{
+			this.Launch(asService);
+		}
+
+		public void Stop()
+		{
+			this.Terminate();
 		}
 
 		public bool Running { get; private set; }

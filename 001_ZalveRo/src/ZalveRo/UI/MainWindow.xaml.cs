@@ -29,7 +29,7 @@ namespace ZalveRo.UI
             this.InitializeComponent();
             navigator = new ViewNavigator(rootGrid, topBar);
             navigator.adj();            
-            MainWindow.Current = this;
+            MainWindow.TheMainWindow = this;
             if (anyKeyHandler == null)
                 anyKeyHandler = new KeyEventHandler(AnyKeyDown);
             this.KeyDown += anyKeyHandler;            
@@ -93,7 +93,7 @@ namespace ZalveRo.UI
         }
 
 
-        internal static MainWindow Current { get; private set; }
+        internal static MainWindow TheMainWindow { get; private set; }
 
         static KeyEventHandler anyKeyHandler;
 

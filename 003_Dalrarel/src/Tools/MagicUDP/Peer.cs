@@ -193,6 +193,8 @@ namespace Dalrarel.Tools.MagicUDP
                     if (recvHead.Length < 0 || recvHead.Length > contentLength)
                         break;
                     retMessage = builder.MergeChunk(recvHead, chunk);
+                    if (retMessage != null)
+                        FreeMessageBuilder(recvHead.MessageID);
                     break;
                 case ChunkCommand.Echo:
                 case ChunkCommand.Error:

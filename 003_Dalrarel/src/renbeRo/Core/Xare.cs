@@ -81,6 +81,7 @@ namespace Dalrarel.renbeRo.Core
             gate.AddMessageProcessor(activePeerManager);
 
             scheduler = new Scheduler(activePeerManager);
+            scheduler.Start();
 
             MessageProcessor.StartMessageProcessors = true;
         }

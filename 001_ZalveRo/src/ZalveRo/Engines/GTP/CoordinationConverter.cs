@@ -19,7 +19,7 @@ namespace ZalveRo.Engines.GTP
             // Any negative coordinate is sent as pass. Rows are written 1-based, so (3, 15) gives
             // D16.
             if (x < 0 || y < 0) return "pass";
-            if (x >= 0 && x <= 25)
+            if (x >= 0 && x < 25)
             {
                 return X_TEXT[x] + (y + 1).ToString();
             }

@@ -2,8 +2,6 @@ using System.Net.Sockets;
 using Dalrarel.renbeRo.Core;
 using Dalrarel.renbeRo.Core.SystemMessages;
 using Dalrarel.Tools;
-using Dalrarel.renbeRo.Core.Protocols;
-using Dalrarel.renbeRo.Core.Streams;
 using Dalrarel.renbeRo.Tools;
 
 namespace Dalrarel.renbeRo.Core.Connections

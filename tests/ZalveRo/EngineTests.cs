@@ -1,0 +1,78 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using ZalveRo.Core;
+using ZalveRo.Core.Board;
+using ZalveRo.Engines;
+using ZalveRo.Models;
+using Xunit;
+
+namespace Tests.ZalveRoTests {
+    // Z2: the engine driver (EngineManager, EngineService, GoEngine, GtpProtocol, Pipe) against Debian's GNU Go,
+    // standing where EngineManager looks: Engines/gnugo/gnugo38.exe beside ZalveRo5.exe.
+    public class EngineTests {
+        static EngineTests() {
+            string folder = Path.Combine(Path.GetDirectoryName(typeof(EngineManager).Assembly.Location), "Engines", "gnugo");
+            Directory.CreateDirectory(folder);
+            Process.Start("ln", "-sf /usr/games/gnugo " + Path.Combine(folder, "gnugo38.exe")).WaitForExit();
+        }
+
+        // Receives the engine's answers where the program's players do.
+        class ProbePlayer : EnginePlayer {
+            internal Position Move;
+            internal float? Score;
+            internal readonly ManualResetEventSlim Done = new ManualResetEventSlim();
+            internal TaskType Asked;
+            internal ProbePlayer(PointStatus color, long engineID, Playout playout) : base(color, engineID, playout) { }
+            internal override void EngineThinkout(EngineTask task, Position position) { Move = position; Check(); }
+            internal override void EngineScore(EngineTask task, float score, bool isEstimated) {
+                Assert.Equal(Asked.HasFlag(TaskType.EstimateScore), isEstimated);
+                Score = score; Check();
+            }
+            void Check() { if (Move != null && Score.HasValue) Done.Set(); }
+        }
+
+        [Fact]
+        public void ManagerListsTheInstalledGnuGoAsDefault() {
+            var manager = EngineManager.TheEngineManager;
+            var engine = manager.GetEngine();
+            Assert.Equal(1110380, engine.EngineID);
+            Assert.Equal("gnugo38.exe", Path.GetFileName(engine.EngineFilename));
+            Assert.Null(manager.GetEngine(1110360));                 // not installed
+            Assert.Same(engine, manager.GetEngineAnyway(1210040));    // Fuego missing: the default
+            Assert.Same(engine, manager.GetEngineByType(EngineType.GNUGo));
+            Assert.Null(manager.GetEngineByType(EngineType.Fuego));
+        }
+
+        // The engine plays on the board the playout gives it and scores it, the sign telling the winner.
+        [Theory]
+        [InlineData(TaskType.PlayWhite | TaskType.EstimateScore, 100f, -1)]
+        [InlineData(TaskType.PlayBlack | TaskType.FinalScore, -100f, 1)]
+        public void EngineAnswersALegalMoveAndASignedScore(object flags, float komi, int sign) {
+            var task = (TaskType)flags;
+            var engine = EngineManager.TheEngineManager.GetEngine();
+            var game = new MNewGame { BoardSize = 9, Komi = komi, BlackPlayer = PlayerType.NullPlayer, WhitePlayer = PlayerType.NullPlayer };
+            var playout = new Playout(game, false);
+            var board = new BoardStatus(9);
+            // Black has walled in the white stone on E5: the engine must not play on an occupied point or a suicide.
+            var moves = new[] { new Stone(PointStatus.Black, 4, 3), new Stone(PointStatus.White, 4, 4), new Stone(PointStatus.Black, 3, 4),
+                                new Stone(PointStatus.White, 0, 0), new Stone(PointStatus.Black, 5, 4), new Stone(PointStatus.White, 8, 8) };
+            foreach (var s in moves) {
+                Assert.True(board.PutStone(s));
+                playout.History.Add(s);
+            }
+
+            bool black = task.HasFlag(TaskType.PlayBlack);
+            var player = new ProbePlayer(black ? PointStatus.Black : PointStatus.White, engine.EngineID, playout) { Asked = task };
+            Assert.True(EngineService.TheEngineService.Solve(task, player));
+            Assert.True(player.Done.Wait(TimeSpan.FromSeconds(90)), "no answer from the engine");
+
+            var stone = new Stone(player.PlayColor, player.Move.X, player.Move.Y);
+            Assert.True(stone.IsOnBoard && stone.X < 9 && stone.Y < 9, stone.ToString());
+            Assert.True(board.CanPutStone(stone), stone.ToString());
+            Assert.Equal(sign, Math.Sign(player.Score.Value));
+            Assert.True(Math.Abs(player.Score.Value) > 50);
+        }
+    }
+}
