@@ -102,7 +102,10 @@ namespace VendorServices
             string newestMD5 = null;
             foreach (string archive in Directory.GetFiles(folder, "renbeRo.exe.*"))
             {
-                string exe = Path.Combine(Path.GetTempPath(), Path.GetFileName(archive) + ".exe");
+                string md5 = Path.GetExtension(archive).TrimStart('.');
+                if (md5.Length != 32)
+                    continue;
+                string exe = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".exe");
                 using (Stream input = File.OpenRead(archive))
                 using (Stream output = File.Create(exe))
                 {
@@ -113,7 +116,7 @@ namespace VendorServices
                 if (version > newest)
                 {
                     newest = version;
-                    newestMD5 = Path.GetExtension(archive).TrimStart('.');
+                    newestMD5 = md5;
                 }
             }
             return newestMD5 == null ? string.Empty : "[" + newestMD5 + "]";

@@ -49,24 +49,27 @@ namespace Tests.renbeRo
         [Fact]
         public void PieceIsRequestedBySnippetsAndRefusedWhenItsHashIsWrong()
         {
-            byte[] data = new byte[Piece.SNIPPET_SIZE + 904];
+            const int S = Piece.SNIPPET_SIZE, N = Piece.MAX_PENDING_SNIPPETS;
+            byte[] data = new byte[S * N + 904];
             new Random(1).NextBytes(data);
             Piece piece = new Piece(7, Dalrarel.renbeRo.Tools.Hash.ComputePieceHash(data), 3, data.Length);
 
-            MRequestSnippet first = piece.GetNextSnippet(), second = piece.GetNextSnippet();
-            Assert.Equal(0, first.Start);
-            Assert.Equal(Piece.SNIPPET_SIZE, second.Start);
-            Assert.Equal(904, second.Length);
-            Assert.Null(piece.GetNextSnippet());   // both asked for, neither overdue
+            for (int i = 0; i < N; i++)
+                Assert.Equal(i * S, piece.GetNextSnippet().Start);
+            Assert.Null(piece.GetNextSnippet());   // N answers awaited, none overdue
 
-            byte[] wrong = new byte[904];
-            Assert.False(piece.PutBytes(piece.GetBytes(0, 1), 0));   // a short snippet is ignored
-            Assert.False(piece.PutBytes(wrong, Piece.SNIPPET_SIZE));
-            Assert.False(piece.PutBytes(Slice(data, 0, Piece.SNIPPET_SIZE), 0));
+            Assert.False(piece.PutBytes(new byte[10], 0));   // a short snippet is ignored
+            for (int i = 0; i < N; i++)
+                Assert.False(piece.PutBytes(Slice(data, i * S, S), i * S));
+            MRequestSnippet last = piece.GetNextSnippet();
+            Assert.Equal(N * S, last.Start);
+            Assert.Equal(904, last.Length);
+            Assert.False(piece.PutBytes(new byte[904], N * S));
             Assert.Equal(0, piece.GetNextSnippet().Start);   // bad hash: everything again
 
-            Assert.False(piece.PutBytes(Slice(data, 0, Piece.SNIPPET_SIZE), 0));
-            Assert.True(piece.PutBytes(Slice(data, Piece.SNIPPET_SIZE, 904), Piece.SNIPPET_SIZE));
+            for (int i = 0; i < N; i++)
+                Assert.False(piece.PutBytes(Slice(data, i * S, S), i * S));
+            Assert.True(piece.PutBytes(Slice(data, N * S, 904), N * S));
             Assert.Equal(Slice(data, 100, 10), piece.GetBytes(100, 10));
         }
 

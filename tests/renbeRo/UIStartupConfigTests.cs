@@ -43,14 +43,14 @@ namespace Tests.renbeRo
         [Fact]
         public void OkRefusesAnEmptyFieldWithAMessage()
         {
-            string download = Path.Combine(Path.GetTempPath(), "rb-ui-" + Guid.NewGuid().ToString("N"));
+            string root = Path.Combine(RenbeRoTestHome.ConfigHome, "ui-" + Guid.NewGuid().ToString("N"));
             using (StartupConfigForm form = new StartupConfigForm())
             {
-                Assert.Equal(1, PressOk(form, "peer", " ", download));
+                Assert.Equal(1, PressOk(form, " ", Path.Combine(root, "share"), Path.Combine(root, "download")));
                 Assert.NotEqual(DialogResult.OK, form.DialogResult);
                 Assert.True(form.Visible);
-                Assert.False(Directory.Exists(download));
             }
+            Assert.False(Directory.Exists(root));
         }
 
         [Fact]

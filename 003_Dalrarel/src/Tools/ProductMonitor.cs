@@ -120,6 +120,11 @@ namespace Dalrarel.Tools
                 query["service"] = info.ServiceIPPort;
                 using (WebClient wc = new WebClient())
                 {
+                    //WebClient不编码QueryString的值
+                    foreach (string key in query.AllKeys)
+                    {
+                        query[key] = Uri.EscapeDataString(query[key] ?? string.Empty);
+                    }
                     wc.QueryString = query;
                     string response = wc.DownloadString(MONITOR_SERVICE_URL + "register");
                     return GT.StringToIntDef((response ?? string.Empty).Trim(), 0);

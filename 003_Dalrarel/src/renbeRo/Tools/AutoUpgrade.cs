@@ -122,7 +122,8 @@ namespace Dalrarel.renbeRo.Tools
             {
                 string from = Path.Combine(GT.ApplicationFolder, file);
                 string to = Path.Combine(GetNewVersionAppFolder(), file);
-                File.Copy(from, to, false);
+                if (!File.Exists(to))
+                    File.Copy(from, to, false);
             }
             return true;
         }

@@ -55,6 +55,20 @@ namespace Dalrarel.renbeRo.UI
             clockTimer.Stop();
         }
 
+        private void mainTab_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            //列表在隐藏时被刷新过的，重新布局一次才能显示出列标题（Mono）
+            foreach (Control control in mainTab.SelectedTab.Controls)
+            {
+                ListView list = control as ListView;
+                if (list != null)
+                {
+                    list.BeginUpdate();
+                    list.EndUpdate();
+                }
+            }
+        }
+
         private void clockTimer_Tick(object sender, EventArgs e)
         {
             second++;

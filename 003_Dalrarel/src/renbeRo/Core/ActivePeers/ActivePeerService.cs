@@ -170,7 +170,9 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
                 UDPPort = udp,
                 TCPPort = tcp,
             };
-            return AddPeerInfo(pi);
+            bool isNewPeer = AddPeerInfo(pi);
+            pi.ActiveTime = Now; //直接收到的用户信息，刷新活动时间
+            return isNewPeer;
         }
 
         /// <summary>
@@ -230,6 +232,7 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
                     this.Log(string.Format("删除不活动的用户{0}", pi.PeerID));
                 }
             }
+            this.ActivePeersChanged();
         }
 
         /// <summary>

@@ -12,13 +12,17 @@ namespace Dalrarel.renbeRo.Core.Tasks
     class Piece
     {
         /// <summary>
-        /// 一段的字节数，一个MSnippet正好放进一个MagicUDP数据块
+        /// 一段的字节数，一个MSnippet放进一个MagicUDP数据块
         /// </summary>
-        internal const int SNIPPET_SIZE = 4096;
+        internal const int SNIPPET_SIZE = 2048;
+        /// <summary>
+        /// 每块同时等待回应的请求数：回应一起到达时不能超出对方UDP的接收缓冲区
+        /// </summary>
+        internal const int MAX_PENDING_SNIPPETS = 8;
         /// <summary>
         /// 请求后多少秒没收到就重新请求
         /// </summary>
-        const int RESEND_SECONDS = 3;
+        const int RESEND_SECONDS = 2;
         const int NOT_REQUESTED = int.MinValue;
 
         byte[] data;
@@ -72,9 +76,14 @@ namespace Dalrarel.renbeRo.Core.Tasks
         /// </summary>
         internal bool IsFreeable { get; set; }
         internal bool IsComplete { get; private set; }
+        /// <summary>
+        /// 已经收到的字节数
+        /// </summary>
+        internal int ReceivedBytes { get; private set; }
 
         /// <summary>
-        /// 下一个要请求的段：先是没请求过的，再是请求后过了RESEND_SECONDS还没收到的；没有时返回null
+        /// 下一个要请求的段：先是没请求过的，再是请求后过了RESEND_SECONDS还没收到的；
+        /// 没有或者等待回应的已经有MAX_PENDING_SNIPPETS个时返回null
         /// </summary>
         internal MRequestSnippet GetNextSnippet()
         {
@@ -85,6 +94,18 @@ namespace Dalrarel.renbeRo.Core.Tasks
                     return null;
                 }
                 int now = GT.TickCountInSecond;
+                int pending = 0;
+                for (int i = 0; i < requestTimes.Length; i++)
+                {
+                    if (!received[i] && requestTimes[i] != NOT_REQUESTED && now - requestTimes[i] < RESEND_SECONDS)
+                    {
+                        pending++;
+                    }
+                }
+                if (pending >= MAX_PENDING_SNIPPETS)
+                {
+                    return null;
+                }
                 int index = Array.IndexOf(requestTimes, NOT_REQUESTED);
                 if (index < 0)
                 {
@@ -134,6 +155,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
                 Array.Copy(bytes, 0, data, start, bytes.Length);
                 received[index] = true;
                 receivedCount++;
+                ReceivedBytes += bytes.Length;
                 if (receivedCount < received.Length)
                 {
                     return false;
@@ -141,7 +163,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
                 if (Hash.ComputePieceHash(data) != PieceHash)
                 {
                     RenbeRoLog.Log(Module.TransferTasks, LogType.Error, string.Format("数据块{0}校验失败，重新下载", PieceID));
-                    receivedCount = 0;
+                    receivedCount = ReceivedBytes = 0;
                     for (int i = 0; i < received.Length; i++)
                     {
                         received[i] = false;
