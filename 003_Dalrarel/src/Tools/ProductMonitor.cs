@@ -48,6 +48,10 @@ namespace Dalrarel.Tools
     {
         internal const string MONITOR_SERVICE_URL = "http://www.update-server.example/monitor/";
         const int RETRY_INTERVAL_SECONDS = 60;
+        /// <summary>
+        /// 等程序启动完(它也在读写配置)再要监控信息：同时读写时配置文件会读坏而被删掉
+        /// </summary>
+        const int START_DELAY_SECONDS = 5;
 
         private readonly ManualResetEvent disposed = new ManualResetEvent(false);
 
@@ -72,6 +76,10 @@ namespace Dalrarel.Tools
         {
             try
             {
+                if (disposed.WaitOne(TimeSpan.FromSeconds(START_DELAY_SECONDS)))
+                {
+                    return;
+                }
                 MonitorInformation info;
                 bool cancelAll = false;
                 OnGetMonitorInformation(out info, ref cancelAll);

@@ -115,7 +115,8 @@ namespace Dalrarel.renbeRo.Tools
             List<string> files = new List<string>
             {
                 "ICSharpCode.SharpZipLib.dll",
-                "Interop.NATUPNPLib.dll"
+                "Interop.NATUPNPLib.dll",
+                "Mono.System.Web.dll"
             };
 
             foreach (string file in files)

@@ -223,7 +223,7 @@ namespace Dalrarel.renbeRo.UI
             {
                 ListViewItem item = new ListViewItem(pi.Publish.Name);
                 item.SubItems.Add(FormatSize(pi.Publish.Size));
-                item.SubItems.Add(pi.Peers.Count.ToString());
+                item.SubItems.Add(string.Join(", ", pi.Peers.ConvertAll(p => p.IP)));
                 item.SubItems.Add(pi.Publish.Description);
                 item.SubItems.Add(pi.ReceivedTime.ToString("HH:mm:ss"));
                 item.Tag = pi.PublishID;
