@@ -107,14 +107,6 @@ namespace Dalrarel.renbeRo.UI
                 xare.IPAddress, xare.UDPPort, xare.TCPPort);
         }
 
-        private static string FormatSize(long size)
-        {
-            if (size < 1024)
-            {
-                return string.Format("{0} B", size);
-            }
-            return string.Format("{0} KB", MathFormat.Format((size + 1023) / 1024));
-        }
         #endregion
 
         #region 在线用户
@@ -145,7 +137,7 @@ namespace Dalrarel.renbeRo.UI
             foreach (ShareEntity se in shares)
             {
                 ListViewItem item = new ListViewItem(se.EntityInfo.Name);
-                item.SubItems.Add(FormatSize(se.EntityInfo.Length));
+                item.SubItems.Add(MathFormat.SmartFormat(se.EntityInfo.Length, "B"));
                 item.SubItems.Add(se.FileHash);
                 shareList.Items.Add(item);
             }
@@ -222,7 +214,7 @@ namespace Dalrarel.renbeRo.UI
             foreach (PublishInformation pi in pubInfos)
             {
                 ListViewItem item = new ListViewItem(pi.Publish.Name);
-                item.SubItems.Add(FormatSize(pi.Publish.Size));
+                item.SubItems.Add(MathFormat.SmartFormat(pi.Publish.Size, "B"));
                 item.SubItems.Add(string.Join(", ", pi.Peers.ConvertAll(p => p.IP)));
                 item.SubItems.Add(pi.Publish.Description);
                 item.SubItems.Add(pi.ReceivedTime.ToString("HH:mm:ss"));
@@ -301,7 +293,7 @@ namespace Dalrarel.renbeRo.UI
             foreach (Task task in tasks)
             {
                 ListViewItem item = new ListViewItem(task.FileName);
-                item.SubItems.AddRange(new string[] { FormatSize(task.FileSize), "", "", "", "" });
+                item.SubItems.AddRange(new string[] { MathFormat.SmartFormat(task.FileSize, "B"), "", "", "", "" });
                 item.Tag = task;
                 taskList.Items.Add(item);
             }

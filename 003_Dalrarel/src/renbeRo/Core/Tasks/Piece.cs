@@ -28,7 +28,6 @@ namespace Dalrarel.renbeRo.Core.Tasks
         byte[] data;
         int[] requestTimes;
         bool[] received;
-        int receivedCount;
 
         /// <summary>
         /// 待下载的块
@@ -154,16 +153,15 @@ namespace Dalrarel.renbeRo.Core.Tasks
                 }
                 Array.Copy(bytes, 0, data, start, bytes.Length);
                 received[index] = true;
-                receivedCount++;
                 ReceivedBytes += bytes.Length;
-                if (receivedCount < received.Length)
+                if (ReceivedBytes < Length)
                 {
                     return false;
                 }
                 if (Hash.ComputePieceHash(data) != PieceHash)
                 {
                     RenbeRoLog.Log(Module.TransferTasks, LogType.Error, string.Format("数据块{0}校验失败，重新下载", PieceID));
-                    receivedCount = ReceivedBytes = 0;
+                    ReceivedBytes = 0;
                     for (int i = 0; i < received.Length; i++)
                     {
                         received[i] = false;
