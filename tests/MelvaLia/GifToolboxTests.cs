@@ -52,17 +52,17 @@ namespace Tests.MelvaLia {
         }
 
         [Theory]
-        [InlineData(3, 2)]     // 3 plays: 2 repeats
-        [InlineData(1, null)]  // played once: no loop block
-        [InlineData(0, 0)]     // endless
-        [InlineData(-2, 0)]    // negative counts loop endlessly too
-        public void SeveralImagesGiveAnAnimatedGif(int repeat, int? loops) {
+        [InlineData(3, 2, 350, 35)]     // 3 plays: 2 repeats; the delay given
+        [InlineData(1, null, 5, 20)]    // played once: no loop block; below 10 ms each file's own 200 ms
+        [InlineData(0, 0, 350, 35)]     // endless
+        [InlineData(-2, 0, 350, 35)]    // negative counts loop endlessly too
+        public void SeveralImagesGiveAnAnimatedGif(int repeat, int? loops, int delay, int hundredths) {
             string gif = Path.Combine(dir, "out.gif");
-            Assert.True(GifToolbox.MakeGifImage(Images(Color.Red, Color.Lime, Color.Blue), gif, repeat, 200));
+            Assert.True(GifToolbox.MakeGifImage(Images(Color.Red, Color.Lime, Color.Blue), gif, repeat, delay));
 
             var r = Read(gif);
             Assert.Equal(3, r.images);
-            Assert.Equal(new[] { 20, 20, 20 }, r.delays);
+            Assert.Equal(new[] { hundredths, hundredths, hundredths }, r.delays);
             Assert.Equal(loops, r.loops);
             using (var img = Image.FromFile(gif)) {
                 // GDI+ decodes all three frames, each with its own picture.

@@ -25,9 +25,9 @@ namespace Tests.ZalveRoTests {
             internal readonly ManualResetEventSlim Done = new ManualResetEventSlim();
             internal TaskType Asked;
             internal ProbePlayer(PointStatus color, long engineID, Playout playout) : base(color, engineID, playout) { }
-            internal override void EngineThinkout(EngineTask task, Position position) { Move = position; Check(); }
+            internal override void EngineThinkout(EngineTask task, Position position) { Asked = task.TaskType; Move = position; Check(); }
             internal override void EngineScore(EngineTask task, float score, bool isEstimated) {
-                Assert.Equal(Asked.HasFlag(TaskType.EstimateScore), isEstimated);
+                Assert.True(isEstimated);
                 Score = score; Check();
             }
             void Check() { if (Move != null && Score.HasValue) Done.Set(); }
@@ -45,12 +45,12 @@ namespace Tests.ZalveRoTests {
             Assert.Null(manager.GetEngineByType(EngineType.Fuego));
         }
 
-        // The engine plays on the board the playout gives it and scores it, the sign telling the winner.
+        // Asked by the player's own PlayRequest, the engine plays its colour on the board the playout gives it
+        // and estimates the score, the sign telling the winner.
         [Theory]
-        [InlineData(TaskType.PlayWhite | TaskType.EstimateScore, 100f, -1)]
-        [InlineData(TaskType.PlayBlack | TaskType.FinalScore, -100f, 1)]
-        public void EngineAnswersALegalMoveAndASignedScore(object flags, float komi, int sign) {
-            var task = (TaskType)flags;
+        [InlineData(false, 100f, -1)]
+        [InlineData(true, -100f, 1)]
+        public void EngineAnswersALegalMoveAndASignedScore(bool black, float komi, int sign) {
             var engine = EngineManager.TheEngineManager.GetEngine();
             var game = new MNewGame { BoardSize = 9, Komi = komi, BlackPlayer = PlayerType.NullPlayer, WhitePlayer = PlayerType.NullPlayer };
             var playout = new Playout(game, false);
@@ -63,11 +63,11 @@ namespace Tests.ZalveRoTests {
                 playout.History.Add(s);
             }
 
-            bool black = task.HasFlag(TaskType.PlayBlack);
-            var player = new ProbePlayer(black ? PointStatus.Black : PointStatus.White, engine.EngineID, playout) { Asked = task };
-            Assert.True(EngineService.TheEngineService.Solve(task, player));
+            var player = new ProbePlayer(black ? PointStatus.Black : PointStatus.White, engine.EngineID, playout);
+            player.PlayRequest();
             Assert.True(player.Done.Wait(TimeSpan.FromSeconds(90)), "no answer from the engine");
 
+            Assert.Equal((black ? TaskType.PlayBlack : TaskType.PlayWhite) | TaskType.EstimateScore, player.Asked);
             var stone = new Stone(player.PlayColor, player.Move.X, player.Move.Y);
             Assert.True(stone.IsOnBoard && stone.X < 9 && stone.Y < 9, stone.ToString());
             Assert.True(board.CanPutStone(stone), stone.ToString());

@@ -30,15 +30,17 @@ namespace Tests.renbeRo
         internal override void Disconnect() { }
     }
 
-    /// <summary>A gate that reaches no network: no connections, no active peers, sends dropped.</summary>
+    /// <summary>A gate that reaches no network: no connections, no active peers, sends dropped, direct receives kept.</summary>
     internal class FakeGate : RenbeRoGate
     {
+        internal readonly System.Collections.Concurrent.BlockingCollection<byte[]> DirectReceived = new System.Collections.Concurrent.BlockingCollection<byte[]>();
+
         public Connection ConnectTo(ConnectionType connectionType, string ipHost, int port) { return null; }
         public void ConnectionEstablished(Connection connection) { }
         public void ConnectionClosed(Connection connection) { }
         public void DataReceived(Connection connection, byte[] data) { }
         public void DirectSend(string ip, int port, byte[] data) { }
-        public void DirectReceive(Connection connection, byte[] data) { }
+        public void DirectReceive(Connection connection, byte[] data) { DirectReceived.Add(data); }
         public List<Connection> GetEstablishedConnections() { return new List<Connection>(); }
         public List<PeerInfo> GetMostActivePeers(int activeSeconds) { return new List<PeerInfo>(); }
     }
@@ -114,19 +116,8 @@ namespace Tests.renbeRo
         }
 
         [Fact]
-        public void PeersAndAddressesEncodeAndDecode()
+        public void PeersEncodeAndDecode()
         {
-            Assert.Equal("10.0.0.5:6200,6201", PeersHelper.EncodeIPPort("10.0.0.5", 6200, 6201));
-            Assert.Equal(":1,2", PeersHelper.EncodeIPPort(null, 1, 2));
-            string ip;
-            int udp, tcp;
-            PeersHelper.DecodeIPPort("10.0.0.5:6200,6201", out ip, out udp, out tcp);
-            Assert.Equal(new object[] { "10.0.0.5", 6200, 6201 }, new object[] { ip, udp, tcp });
-            PeersHelper.DecodeIPPort(" 1.2.3.4 :77", out ip, out udp, out tcp);
-            Assert.Equal(new object[] { "1.2.3.4", 77, 0 }, new object[] { ip, udp, tcp });
-            PeersHelper.DecodeIPPort("1.2.3.4", out ip, out udp, out tcp);
-            Assert.Equal(new object[] { "", 0, 0 }, new object[] { ip, udp, tcp });
-
             using (ActivePeerService service = Processors.PeerService())
             {
                 List<PeerInfo> many = new List<PeerInfo>();

@@ -9,7 +9,7 @@ namespace Tests.renbeRo
 {
     public class ToolsMagicUdpTests
     {
-        static int FreePort()
+        internal static int FreePort()
         {
             using (UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
                 return ((IPEndPoint)probe.Client.LocalEndPoint).Port;

@@ -56,11 +56,6 @@ namespace Dalrarel.Tools
             }
         }
 
-        internal bool IsRunning
-        {
-            get { return thread != null && threadRunning; }
-        }
-
         public virtual void Dispose()
         {
             Stop();

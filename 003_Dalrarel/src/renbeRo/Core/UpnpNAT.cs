@@ -1,6 +1,5 @@
 using Dalrarel.renbeRo.Tools;
 using Dalrarel.Tools;
-using Dalrarel.Tools.NetUtility;
 using System;
 using System.Collections.Generic;
 using System.Net;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using Dalrarel.Tools;
-using Dalrarel.Tools.NetUtility;
 using Dalrarel.renbeRo.Tools;
 using Dalrarel.renbeRo.Core.SystemMessages;
 using Dalrarel.renbeRo.Core.Messages;

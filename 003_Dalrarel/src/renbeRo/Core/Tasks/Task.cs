@@ -300,7 +300,6 @@ namespace Dalrarel.renbeRo.Core.Tasks
                 }
 
                 this.Status = TaskStatus.Transfering;
-                this.Priviledge = TaskPriviledge.Normal;
 
                 // TaskID is read last and returned. Load returns -1 when the file is missing and
                 // -2 on any parse failure, and the constructor rejects anything <= 0.

@@ -22,9 +22,9 @@ namespace Dalrarel.renbeRo.Core.Tasks
     /// </summary>
     enum TaskPriviledge
     {
-        VeryLow,
-        Low,
-        Normal,
+        VeryLow = -2,
+        Low = -1,
+        Normal = 0,
         High,
         VeryHigh,
     }

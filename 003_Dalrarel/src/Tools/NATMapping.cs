@@ -1,4 +1,4 @@
-namespace Dalrarel.Tools.NetUtility
+namespace Dalrarel.Tools
 {
     /// <summary>
     /// 路由器上的一个端口映射

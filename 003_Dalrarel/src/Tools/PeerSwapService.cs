@@ -5,7 +5,7 @@ using System.Net;
 using System.Text;
 using Dalrarel.renbeRo.Core;
 
-namespace Dalrarel.Tools.NetUtility
+namespace Dalrarel.Tools
 {
     /// <summary>
     /// 中心交换服务器的客户端：报告本节点，取回其他在线节点

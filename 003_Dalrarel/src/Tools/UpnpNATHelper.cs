@@ -1,6 +1,6 @@
 using NATUPNPLib;
 
-namespace Dalrarel.Tools.NetUtility
+namespace Dalrarel.Tools
 {
     /// <summary>
     /// 通过路由器的UPnP NAT添加和删除端口映射
@@ -42,4 +42,9 @@ namespace Dalrarel.Tools.NetUtility
             }
         }
     }
+}
+
+// Gate、Objects和ShareManager引用的命名空间
+namespace Dalrarel.Tools.NetUtility
+{
 }
