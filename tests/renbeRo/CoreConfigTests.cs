@@ -59,6 +59,40 @@ namespace Tests.renbeRo
         }
 
         [Fact]
+        public void ConfigurationReadsPastAnEmptySectionAndKeepsChangesUntilSaved()
+        {
+            string folder = Path.Combine(RenbeRoTestHome.ConfigHome, "sections");
+            string file = Path.Combine(folder, "sections.xcf");
+            Directory.CreateDirectory(folder);
+            using (Configuration c = new Configuration(file, false))
+            {
+                c.AddSection("Empty");
+                c.SetString("Next", "k", "v");
+            }
+            using (Configuration c = new Configuration(file, true))
+            {
+                Assert.Equal("v", c.GetString("Next", "k"));
+
+                // A save that fails keeps the change for the next save.
+                Directory.Delete(folder, true);
+                c.AddSection("Later");
+                Assert.False(c.Save());
+                Directory.CreateDirectory(folder);
+                Assert.True(c.Save());
+                Assert.True(File.Exists(file));
+
+                // A saved change is not pending any more.
+                c.SetString("Later", "k", "w");
+                Assert.True(c.Save());
+                Assert.False(c.ConfigChanged);
+            }
+            using (Configuration c = new Configuration(file, true))
+            {
+                Assert.Equal("w", c.GetString("Later", "k"));
+            }
+        }
+
+        [Fact]
         public void RenbeRoConfigRoundTripsAndFallsBackToDefaultPorts()
         {
             string file = RenbeRoTestHome.ConfigFile();

@@ -40,8 +40,15 @@ namespace Tests.renbeRo
                     Assert.Equal(small, m.GetLoad());
                     Assert.Equal(portA, m.FromPoint.Port);
 
-                    Assert.True(a.SendMessage("127.0.0.1", portB, large));
-                    Assert.Equal(large, received.Take().GetLoad());
+                    // A message sent in parts keeps its number and routing fields, as a quick one does.
+                    UdpMessage tagged = new UdpMessage(large, new IPEndPoint(IPAddress.Loopback, portB)) { Master = 7, Extend = 9 };
+                    Assert.True(a.SendMessage(tagged));
+                    m = received.Take();
+                    Assert.Equal(large, m.GetLoad());
+                    Assert.Equal(2, tagged.MessageID);
+                    Assert.Equal(tagged.MessageID, m.MessageID);
+                    Assert.Equal(7, m.Master);
+                    Assert.Equal(9, m.Extend);
                 }
                 finally
                 {

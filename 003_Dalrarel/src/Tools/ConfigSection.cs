@@ -104,6 +104,7 @@ namespace Dalrarel.Tools
         }
         internal bool Load(XmlTextReader xr)
         {
+            if (xr.IsEmptyElement) return true;  //没有键的区段
             while (xr.Read())
             {
                 if (xr.NodeType == XmlNodeType.Element)

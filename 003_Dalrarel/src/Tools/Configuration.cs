@@ -132,7 +132,6 @@ namespace Dalrarel.Tools
                 if (!this.ConfigChanged) return true;  //没有修改过
             }
             else fname = filename;
-            m_ConfigChanged = false;
             try
             {
                 XmlTextWriter xw = new XmlTextWriter(fname, Encoding.Unicode);
@@ -156,6 +155,7 @@ namespace Dalrarel.Tools
                 {
                     xw.Close();
                 }
+                ConfigChanged = false;
                 return true;
             }
             catch

@@ -67,7 +67,7 @@ namespace Dalrarel.Tools
         ///            Y9       = 1     F     1     F     0     E     0     E   
         ///            Y10      = 0     E     0     E     1     F     1     F   
         /// </summary>
-        private static SymmetricAlgorithm GetAlgorithm(CrypteAlgorithm algorithm, byte[] key)
+        private static SymmetricAlgorithm GetAlgorithm(CrypteAlgorithm algorithm, byte[] key, byte[] data, int ivStart)
         {
             SymmetricAlgorithm alg = null;
             switch (algorithm)
@@ -96,7 +96,14 @@ namespace Dalrarel.Tools
                     alg.BlockSize = 128;
                     break;
             }
-            byte[] lkey = PrepareKeyToLength(key, alg.KeySize);
+            if (data != null)
+            {
+                //解密时IV取自密文的开头，加密时用随机生成的IV
+                byte[] IV = new byte[alg.BlockSize / 8];
+                Array.Copy(data, ivStart, IV, 0, IV.Length);
+                alg.IV = IV;
+            }
+            byte[] lkey = PrepareKeyToLength(key, alg.IV, alg.KeySize);
             try
             {
                 alg.Key = lkey;
@@ -112,9 +119,6 @@ namespace Dalrarel.Tools
                     throw ex;
                 }
             }
-            byte[] IV = alg.IV;
-            for (int i = 0; i < IV.Length; i++) IV[i] = 0;
-            alg.IV = IV;
             //http://blogs.msdn.com/b/shawnfa/archive/2005/05/11/416528.aspx
             alg.Mode = CipherMode.CBC;
             alg.FeedbackSize = 8;
@@ -122,31 +126,15 @@ namespace Dalrarel.Tools
             return alg;
         }
         /// <summary>
-        /// 按照长度截取或补零生成密钥
+        /// 用PBKDF2从密钥和盐(即IV)导出指定长度的密钥
         /// </summary>
-        private static byte[] PrepareKeyToLength(byte[] key, int BitLength)
+        private static byte[] PrepareKeyToLength(byte[] key, byte[] salt, int BitLength)
         {
             int Len = (BitLength + 7) / 8;
-            byte[] nkey = new byte[Len];
-            if (key.Length >= Len)
+            using (Rfc2898DeriveBytes kdf = new Rfc2898DeriveBytes(key, salt, 10000))
             {
-                Array.Copy(key, nkey, Len);
+                return kdf.GetBytes(Len);
             }
-            else
-            {
-                for (int i = 0; i < nkey.Length; i++)
-                {
-                    if (i < key.Length)
-                    {
-                        nkey[i] = key[i];
-                    }
-                    else
-                    {
-                        nkey[i] = 0;
-                    }
-                }
-            }
-            return nkey;
         }
         internal static string Encrypt(string data, string key)
         {
@@ -222,7 +210,7 @@ namespace Dalrarel.Tools
         /// <param name="key">密钥</param>
         internal static byte[] Encrypt(CrypteAlgorithm algorithm, byte[] data, byte[] key, bool saveSize)
         {
-            SymmetricAlgorithm alg = GetAlgorithm(algorithm, key);
+            SymmetricAlgorithm alg = GetAlgorithm(algorithm, key, null, 0);
             try
             {
                 using (MemoryStream MS = new MemoryStream())
@@ -235,6 +223,7 @@ namespace Dalrarel.Tools
                             MS.WriteByte((byte)((dlen >> (8 * i)) & 0x00FF));
                         }
                     }
+                    MS.Write(alg.IV, 0, alg.IV.Length);
                     using (CryptoStream CS = new CryptoStream(MS, alg.CreateEncryptor(), CryptoStreamMode.Write))
                     {
                         CS.Write(data, 0, data.Length);
@@ -245,7 +234,7 @@ namespace Dalrarel.Tools
             catch { return new byte[] { }; }
             finally
             {
-                alg = null;
+                alg.Dispose();
             }
         }
         /// <summary>
@@ -256,24 +245,25 @@ namespace Dalrarel.Tools
         /// <param name="key">密钥</param>
         internal static byte[] Decrypt(CrypteAlgorithm algorithm, byte[] data, byte[] key, bool saveSize)
         {
-            SymmetricAlgorithm alg = GetAlgorithm(algorithm, key);
+            SymmetricAlgorithm alg = GetAlgorithm(algorithm, key, data, saveSize ? 4 : 0);
             try
             {
                 using (MemoryStream MS = new MemoryStream())
                 {
                     int padLen = 0;
+                    int ivLen = alg.IV.Length;
                     if (saveSize)
                     {
                         for (int i = 0; i < 4; i++)
                         {
                             padLen += (data[i] << (8 * i));
                         }
-                        MS.Write(data, 4, data.Length - 4);
+                        MS.Write(data, 4 + ivLen, data.Length - 4 - ivLen);
                     }
                     else
                     {
                         padLen = data.Length;
-                        MS.Write(data, 0, data.Length);
+                        MS.Write(data, ivLen, data.Length - ivLen);
                     }
                     MS.Position = 0;
                     using (CryptoStream CS = new CryptoStream(MS, alg.CreateDecryptor(), CryptoStreamMode.Read))
@@ -287,7 +277,7 @@ namespace Dalrarel.Tools
             catch { return new byte[] { }; }
             finally
             {
-                alg = null;
+                alg.Dispose();
             }
         }
 

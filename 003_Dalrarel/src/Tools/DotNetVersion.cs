@@ -45,12 +45,13 @@ namespace Dalrarel.Tools
             if (v != null)
             {
                 version = v.Version;
+                servicePack = v.ServicePack;
             }
             else
             {
                 version = null;
             }
-            return true;
+            return version != null;
         }
 
         /// <summary>
@@ -153,8 +154,9 @@ namespace Dalrarel.Tools
 
                                     bool hasFramework45 = false;
                                     bool hasFramework46 = false;
+                                    Version framework47or48 = null;
 
-                                    //get 4.5 4.6 and full
+                                    //get 4.5 4.6 4.7 4.8 and full
                                     RegistryKey regKeyV4 = regKey.OpenSubKey(subkeyName);
                                     try
                                     {
@@ -186,6 +188,10 @@ namespace Dalrarel.Tools
                                                 else if (version45 != null && version45.StartsWith("4.6"))
                                                 {
                                                     hasFramework46 = true;
+                                                }
+                                                else if (version45 != null && (version45.StartsWith("4.7") || version45.StartsWith("4.8")))
+                                                {
+                                                    framework47or48 = new Version(version45.Substring(0, 3));
                                                 }
                                             }
                                             finally
@@ -227,6 +233,16 @@ namespace Dalrarel.Tools
                                         list.Add(new DotNetVersion()
                                         {
                                             Version = new Version(4, 6),
+                                            ServicePack = 0,
+                                            IsFullVersion = framework40.IsFullVersion
+                                        });
+                                    }
+
+                                    if (framework47or48 != null)
+                                    {
+                                        list.Add(new DotNetVersion()
+                                        {
+                                            Version = framework47or48,
                                             ServicePack = 0,
                                             IsFullVersion = framework40.IsFullVersion
                                         });

@@ -20,6 +20,8 @@ namespace Dalrarel.Tools.EPolice
         private KeywordList keywords;
         //预处理正则表达式的内容
         private string fileterRegxPattern;
+        //AddKeywords已分配的最大关键词ID
+        private int lastKeywordId;
         internal EPolice()
         {
             FilterRegularExpressionPattern = DEFAULT_FILTER_PATTERN;
@@ -52,7 +54,7 @@ namespace Dalrarel.Tools.EPolice
         internal int AddKeywords(string rawKeywords)
         {
             string[] ks = rawKeywords.Split("\n".ToCharArray());
-            int keywordId = 0;
+            int keywordId = lastKeywordId;
             foreach (string k in ks)
             {
                 string kk = k.Trim();
@@ -62,7 +64,7 @@ namespace Dalrarel.Tools.EPolice
                 }
             }
             Prepare();
-            return keywordId;
+            return lastKeywordId = keywordId;
         }
         internal void Prepare()
         {

@@ -16,7 +16,7 @@ namespace Dalrarel.Tools.Hashs
             if (data == null)
                 return null;
             var builder = new StringBuilder();
-            for (int i = start; i < len && i < data.Length; i++)
+            for (int i = start; i < start + len && i < data.Length; i++)
                 builder.Append(data[i].ToString("X2"));
 
             return builder.ToString();
@@ -24,8 +24,8 @@ namespace Dalrarel.Tools.Hashs
 
         internal static byte[] MD5Value(byte[] datum)
         {
-            var hasher = new MD5CryptoServiceProvider();
-            return hasher.ComputeHash(datum);
+            using (var hasher = new MD5CryptoServiceProvider())
+                return hasher.ComputeHash(datum);
         }
 
         internal static byte[] MD5Value(string text)
@@ -40,8 +40,8 @@ namespace Dalrarel.Tools.Hashs
 
         internal static byte[] MD5Value(Stream stream)
         {
-            var hasher = new MD5CryptoServiceProvider();
-            return hasher.ComputeHash(stream);
+            using (var hasher = new MD5CryptoServiceProvider())
+                return hasher.ComputeHash(stream);
         }
 
         internal static string MD5String(byte[] datum)

@@ -46,7 +46,7 @@ namespace Dalrarel.Tools.MagicUDP
             chunkMap[chunkIndex] = MAP_READY;
             if (NextRequestPoint() >= 0)
                 return null;
-            return new UdpMessage(dataLoad);
+            return new UdpMessage(dataLoad) { MessageID = head.MessageID, Master = head.Master, Extend = head.Extend };
         }
 
         private int NextRequestPoint()

@@ -20,6 +20,8 @@ namespace Dalrarel.Tools.MagicUDP
 
         private object headLock = new object();
         private byte PMTUSizeKB = 8;
+        private const int MAX_MESSAGE_SIZE = 16 * 1024 * 1024;
+        private const int MAX_MESSAGE_BUILDERS = 16;
 
         private List<UdpMessage> sendingMessages = new List<UdpMessage>();
         private Dictionary<int, MessageBuilder> msgBuilders = new Dictionary<int, MessageBuilder>();
@@ -44,7 +46,7 @@ namespace Dalrarel.Tools.MagicUDP
             lock (headLock)
             {
                 byte[] datum = message.GetLoad();
-                head.MessageID = messageID;
+                head.MessageID = message.MessageID;
                 head.Master = message.Master;
                 head.Extend = message.Extend;
                 int mtuSize = PMTUSizeKB * 1024;
@@ -229,8 +231,10 @@ namespace Dalrarel.Tools.MagicUDP
             {
                 if (msgBuilders.ContainsKey(msgID))
                     return msgBuilders[msgID];
-                if (msgSize > 0 && pmtuKBytes > 0)
+                if (msgSize > 0 && msgSize <= MAX_MESSAGE_SIZE && pmtuKBytes > 0)
                 {
+                    if (msgBuilders.Count >= MAX_MESSAGE_BUILDERS)
+                        msgBuilders.Clear();
                     MessageBuilder builder = new MessageBuilder(pmtuKBytes * 1024, msgSize);
                     msgBuilders.Add(msgID, builder);
                     return builder;
