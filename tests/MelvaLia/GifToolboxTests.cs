@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
+using GifComponents;
 using MelvaLia.GifMaker;
 using Xunit;
 
@@ -80,6 +81,32 @@ namespace Tests.MelvaLia {
             var r = Read(gif);
             Assert.Equal(1, r.images);
             Assert.Null(r.loops);
+        }
+
+        // GifGenerator.ModificarGif as CrearGif calls it, on an encoded GIF with no loop block and a zero delay.
+        [Fact]
+        public void RewrittenGifKeepsItsPictureAndTrailer() {
+            string gif = Path.Combine(dir, "rewritten.gif");
+            var encoder = new AnimatedGifEncoder { RepeatCount = -1 };
+            // A 216 x 216 gradient, whose compressed pixels happen to hold the bytes 0x21 0xF9.
+            using (var bmp = new Bitmap(216, 216)) {
+                for (int x = 0; x < 216; x++) for (int y = 0; y < 216; y++) bmp.SetPixel(x, y, Color.FromArgb(x * 255 / 216, y * 255 / 216, 0));
+                encoder.AddFrame(new GifFrame(bmp));
+                encoder.WriteToFile(gif);
+            }
+            Color[] Pixels() {
+                var pixels = new List<Color>();
+                using (var bmp = new Bitmap(gif)) for (int x = 0; x < 216; x++) for (int y = 0; y < 216; y++) pixels.Add(bmp.GetPixel(x, y));
+                return pixels.ToArray();
+            }
+            Color[] before = Pixels();
+
+            GifGenerator.ModificarGif(gif, 35, 2);
+            var r = Read(gif);
+            Assert.Equal(1, r.images);
+            Assert.Equal(new[] { 35 }, r.delays);
+            Assert.Equal(2, r.loops);
+            Assert.Equal(before, Pixels());
         }
 
         // GenerateClick shows ex.Message of these in a message box.

@@ -81,7 +81,9 @@ namespace MelvaLia.GifMaker {
             byte lastvalue = br.ReadByte();
             bw.Write(lastvalue);
 
-            while (br.BaseStream.Position + 1 != br.BaseStream.Length) {
+            // Walks the blocks by their lengths, so image data is never taken for a block, up to
+            // and including the trailer ';'.
+            while (lastvalue != ';') {
                 if (lastvalue == '!') {
                     byte nextbyte = br.ReadByte();
                     bw.Write(nextbyte);
@@ -92,15 +94,25 @@ namespace MelvaLia.GifMaker {
                         bw.Write(br.ReadBytes(2));
                         bw.Write(Convert.ToByte(delay & 0xff));
                         bw.Write(Convert.ToByte(delay >> 8 & 0xff));
-                        // Skips the two original delay bytes so the total length stays the same.
+                        // Skips the two original delay bytes so the total length stays the same,
+                        // then copies the transparent colour index.
                         br.ReadBytes(2);
-                    }
-                    else {
-                        // Re-examines this byte on the next pass instead of reading a new one.
-                        lastvalue = nextbyte;
-                        continue;
+                        bw.Write(br.ReadBytes(1));
                     }
                 }
+                else {
+                    // An image: its descriptor, its local colour table and the LZW code size.
+                    byte[] image = br.ReadBytes(9);
+                    bw.Write(image);
+                    bw.Write(br.ReadBytes(((image[8] & 0x80) != 0 ? 3 << ((image[8] & 7) + 1) : 0) + 1));
+                }
+                // The data sub-blocks, each after its length, up to the zero-length terminator.
+                byte length;
+                do {
+                    length = br.ReadByte();
+                    bw.Write(length);
+                    bw.Write(br.ReadBytes(length));
+                } while (length != 0);
                 lastvalue = br.ReadByte();
                 bw.Write(lastvalue);
             }

@@ -31,8 +31,8 @@ namespace SolviZa
         }
 
         /// <summary>
-        /// An existing InternalService is reused; after a failure it is dropped so the next start
-        /// builds a fresh one.
+        /// An existing InternalService is reused; after a failure it is disposed and dropped so the
+        /// next start builds a fresh one, and the failure goes on to the host as a failed start.
         /// </summary>
         protected override void OnStart(string[] args)
         {
@@ -49,7 +49,9 @@ namespace SolviZa
             catch (Exception exception)
             {
                 logger.Error<Exception>(exception);
+                this.iService?.Dispose();
                 this.iService = null;
+                throw;
             }
         }
 
