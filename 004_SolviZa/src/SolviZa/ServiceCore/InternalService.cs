@@ -136,7 +136,7 @@ namespace SolviZa.ServiceCore
         }
 
         /// <summary>
-        /// Errors are logged, not rethrown, so the caller cannot tell that a start failed.
+        /// Errors are logged and rethrown, so the caller can tell that a start failed.
         /// </summary>
         internal void Start()
         {
@@ -155,6 +155,7 @@ namespace SolviZa.ServiceCore
             catch (Exception ex)
             {
                 log.ErrorException("Failed start service", ex);
+                throw;
             }
         }
 
