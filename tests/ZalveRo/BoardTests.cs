@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using fastJSON;
 using ZalveRo.Core;
 using ZalveRo.Core.Board;
 using ZalveRo.Engines.GTP;
@@ -7,7 +8,8 @@ using ZalveRo.Models;
 using Xunit;
 
 namespace Tests.ZalveRoTests {
-    // Z5: board rules, handicap placement, coordinate conversion, GTP reply parsing and the play history.
+    // Z5: board rules, handicap placement, coordinate conversion, GTP reply parsing and the play history;
+    // and the JSON reindenting.
     public class BoardTests {
         static Stone B(int x, int y) { return new Stone(PointStatus.Black, x, y); }
         static Stone W(int x, int y) { return new Stone(PointStatus.White, x, y); }
@@ -142,6 +144,14 @@ namespace Tests.ZalveRoTests {
 
             history.Add(PointStatus.White, new Position(-2, -2));  // a resign is left out of the trunk
             Assert.Equal(3, history.GetTrunkPlays().Count);
+        }
+
+        // Whitespace dropped before a closing quote, an escaped quote, and an apostrophe inside a double-quoted string.
+        [Fact]
+        public void PrettyPrintKeepsQuotedTextWhole() {
+            string nl = Environment.NewLine;
+            Assert.Equal("[" + nl + "    \"a\"," + nl + "    \"b\\\"c\"" + nl + "]", Formatter.PrettyPrint("[          \"a\",   \"b\\\"c\" ]"));
+            Assert.Equal("{" + nl + "    \"t\" : \"it's [1, 2]\"" + nl + "}", Formatter.PrettyPrint("{\"t\":\"it's [1, 2]\"}"));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using ZalveRo.Core;
@@ -22,13 +23,13 @@ namespace Tests.ZalveRoTests {
         class ProbePlayer : EnginePlayer {
             internal Position Move;
             internal float? Score;
-            internal readonly ManualResetEventSlim Done = new ManualResetEventSlim();
+            internal readonly ManualResetEventSlim Done = new ManualResetEventSlim(), Scored = new ManualResetEventSlim();
             internal TaskType Asked;
             internal ProbePlayer(PointStatus color, long engineID, Playout playout) : base(color, engineID, playout) { }
             internal override void EngineThinkout(EngineTask task, Position position) { Asked = task.TaskType; Move = position; Check(); }
             internal override void EngineScore(EngineTask task, float score, bool isEstimated) {
                 Assert.True(isEstimated);
-                Score = score; Check();
+                Score = score; Scored.Set(); Check();
             }
             void Check() { if (Move != null && Score.HasValue) Done.Set(); }
         }
@@ -73,6 +74,49 @@ namespace Tests.ZalveRoTests {
             Assert.True(board.CanPutStone(stone), stone.ToString());
             Assert.Equal(sign, Math.Sign(player.Score.Value));
             Assert.True(Math.Abs(player.Score.Value) > 50);
+        }
+
+        // A player whose engine is not installed gets no answer, and the tasks queued behind it go on at once.
+        [Fact]
+        public void TasksForAMissingEngineDoNotHoldUpTheQueue() {
+            var game = new MNewGame { BoardSize = 9, Komi = 6.5f, BlackPlayer = PlayerType.NullPlayer, WhitePlayer = PlayerType.NullPlayer };
+            var playout = new Playout(game, false);
+            for (int i = 0; i < 5; i++)
+                EngineService.TheEngineService.Solve(TaskType.EstimateScore, new ProbePlayer(PointStatus.White, 1110360, playout));
+            var player = new ProbePlayer(PointStatus.White, EngineManager.TheEngineManager.GetEngine().EngineID, playout);
+            EngineService.TheEngineService.Solve(TaskType.EstimateScore, player);
+            Assert.True(player.Scored.Wait(TimeSpan.FromSeconds(6)), "the queue stalled");
+            Assert.Equal(-6.5f, player.Score);
+        }
+
+        // Under a culture with a decimal comma the komi still goes out as 6.5 and "W+6.5" still reads as 6.5.
+        [Fact]
+        public void KomiAndScoreKeepTheirFractionUnderADecimalComma() {
+            var culture = CultureInfo.CurrentCulture;
+            GoEngine engine;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");   // the engine's threads take it with them
+            try { engine = new GoEngine(EngineManager.TheEngineManager.GetEngine()); }
+            finally { CultureInfo.CurrentCulture = culture; }
+            try {
+                var game = new MNewGame { BoardSize = 9, Komi = 6.5f, BlackPlayer = PlayerType.NullPlayer, WhitePlayer = PlayerType.NullPlayer };
+                var player = new ProbePlayer(PointStatus.White, 0, new Playout(game, false));
+                engine.AddTask(new EngineTask(TaskType.EstimateScore, player));
+                Assert.True(player.Scored.Wait(TimeSpan.FromSeconds(60)), "no score from the engine");
+                Assert.Equal(-6.5f, player.Score);   // GNU Go on the empty board: W+6.5, the komi
+            } finally { engine.Dispose(); }
+        }
+
+        // The engine reporting an error before it was given any task is no crash, and it still answers.
+        [Fact]
+        public void AnEngineErrorBeforeAnyTaskIsNoCrash() {
+            var engine = new GoEngine(EngineManager.TheEngineManager.GetEngine());
+            try {
+                engine.EngineInternalError(null, null, new Exception("engine exited"));
+                var game = new MNewGame { BoardSize = 9, Komi = 6.5f, BlackPlayer = PlayerType.NullPlayer, WhitePlayer = PlayerType.NullPlayer };
+                var player = new ProbePlayer(PointStatus.White, 0, new Playout(game, false));
+                engine.AddTask(new EngineTask(TaskType.EstimateScore, player));
+                Assert.True(player.Scored.Wait(TimeSpan.FromSeconds(60)), "no score from the engine");
+            } finally { engine.Dispose(); }
         }
     }
 }

@@ -63,7 +63,8 @@ namespace fastJSON
                         output.Append(ch);
                         if (quote.HasValue)
                         {
-                            if (!IsEscaped(output, i))
+                            // Only the opening quote character, unescaped, closes the string.
+                            if (quote == ch && !IsEscaped(output, output.Length - 1))
                                 quote = null;
                         }
                         else quote = ch;

@@ -79,7 +79,7 @@ namespace ZalveRo.Core
                 if (stone.IsPass)
                 {
                     continuePass++;
-                    if (continuePass > 2)
+                    if (continuePass >= 2)
                     {
                         this.Status = PlayStatus.Ended;
                     }

@@ -35,8 +35,9 @@ namespace ZalveRo.Engines
                     {
                         ProcessProblemQueue();
                     }
-                    catch (System.Exception)
+                    catch (System.Exception ex)
                     {
+                        LocalLogger.Log(ex);
                         Thread.Sleep(2000);
                     }
                 }
@@ -57,11 +58,8 @@ namespace ZalveRo.Engines
                     if (goe == null)
                     {
                         LocalLogger.Log(LogType.Error, "Unable to create Engine instance with EngineID=" + task.Player.EngineID);
-                        // A NodePlayer task whose engine cannot be found is logged and dropped.
-                        if (task.Player.PlayerType == PlayerType.NodePlayer)
-                        {
-                            continue;
-                        }
+                        // A task whose engine cannot be found is logged and dropped.
+                        continue;
                     }
 
                     goe.AddTask(task);

@@ -137,8 +137,11 @@ namespace ZalveRo.Engines
 
         public void EngineInternalError(object sender, object tag, System.Exception exception)
         {
-            // After an engine error the last task is run again from a fresh board.
-            this.Solve(this.lastProcessTask);
+            // After an engine error the last task, if any, is queued again, so the solve loop runs it
+            // again from a fresh board.
+            var task = this.lastProcessTask;
+            if (task != null)
+                this.AddTask(task);
             string strErr = "Engine Internal Error, restart of process last task.";
             LocalLogger.Log(strErr);
             LocalLogger.Log(exception);

@@ -108,7 +108,8 @@ namespace ZalveRo.Node
                 MTaskResult result = new MTaskResult()
                 {
                     TaskID = taskID,
-                    Point = new MPlayPoint()
+                    // A score-only task has no move, so its result carries no point.
+                    Point = position == null ? null : new MPlayPoint()
                     {
                         Color = isPlayBlack ? EPlayColor.Black : EPlayColor.White,
                         PlayOrder = -1,

@@ -40,8 +40,8 @@ namespace ZalveRo.Node
 		/// </summary>
 		private void TryReportNodeResult()
 		{
-            // Swallows all failures so a posting error never propagates back into the engine
-            // callback.
+            // Logs and swallows all failures so a posting error never propagates back into the
+            // engine callback.
             try
             {
                 if (this.engineTask == null || LorvotraNode.TheLorvotraNode == null)
@@ -64,7 +64,7 @@ namespace ZalveRo.Node
                     LorvotraNode.TheLorvotraNode.PostNodeResult(ownerPlayout.GlobalTaskID, this.PlayColor.HasFlag(PointStatus.Black),
                     this.thinkoutPosition, this.engineCalcautedScore);
             }
-            catch (Exception) { }
+            catch (Exception ex) { ZalveRo.Common.LocalLogger.Log(ex); }
 		}
 	}
 }

@@ -342,7 +342,7 @@ namespace ZalveRo.Core.Board
                 if (tmpBmp != null)
                 {
                     // The whole source image is scaled into rect.
-                    bitmap.Blit(rect, tmpBmp, new Rect(0, 0, tmpBmp.Width, tmpBmp.Height));
+                    bitmap.Blit(rect, tmpBmp, new Rect(0, 0, tmpBmp.PixelWidth, tmpBmp.PixelHeight));
                 }
             }
         }

@@ -106,9 +106,8 @@ namespace ZalveRo.Core.Board
             // 停着或认输
             if (stone.IsPass || stone.IsResign)
             {
-                // Even this query records a pass or resign as LastStone; LastCapturedStones is
-                // left as it was.
-                LastStone = stone;
+                // The query records nothing; PutStone records a played pass or resign as
+                // LastStone.
                 return true;
             }
 

@@ -219,7 +219,7 @@ namespace ZalveRo.Engines.GTP
                         break;
                     snum += text[i];
                 }
-                if (!float.TryParse(snum, out score))
+                if (!float.TryParse(snum, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out score))
                 {
                     ZalveRo.Common.LocalLogger.Log(Common.LogType.Error, "unrecognizable score: " + cmd.ResponseText);
                     return;
@@ -285,9 +285,13 @@ namespace ZalveRo.Engines.GTP
         {
             // The tag comes back with the move through Thinkout, which lets the caller match a
             // reply to its request.
-            var cmd = SendCommand(GTPCommand.GenerateMove, ColorText(black));
-            if (cmd != null)
-                cmd.Tag = tag;
+            // The reply is parsed under this lock, so it waits until the tag is set.
+            lock (this)
+            {
+                var cmd = SendCommand(GTPCommand.GenerateMove, ColorText(black));
+                if (cmd != null)
+                    cmd.Tag = tag;
+            }
         }
 
         /// <summary>
@@ -300,9 +304,13 @@ namespace ZalveRo.Engines.GTP
             //引擎不支持estimate_score时改用final_score
             if (!finalScore && !supportEstimateScore)
                 finalScore = true;
-            var cmd = SendCommand(finalScore ? GTPCommand.FinalScore : GTPCommand.EstimatedScore);
-            if (cmd != null)
-                cmd.Tag = tag;
+            // The reply is parsed under this lock, so it waits until the tag is set.
+            lock (this)
+            {
+                var cmd = SendCommand(finalScore ? GTPCommand.FinalScore : GTPCommand.EstimatedScore);
+                if (cmd != null)
+                    cmd.Tag = tag;
+            }
         }
 
         /// <summary>
@@ -310,6 +318,8 @@ namespace ZalveRo.Engines.GTP
         /// </summary>
         internal void Quit()
         {
+            // An exit after quit is the engine's normal end: no new process, no error.
+            pipe.ProcessExited -= pipe_ProcessExited;
             SendCommand(GTPCommand.Quit);
         }
 
@@ -335,13 +345,13 @@ namespace ZalveRo.Engines.GTP
                 System.Threading.Thread.Sleep(INPUT_QUEUE_FULL_SLEEP_MS);
             string parameters = string.Empty;
             if (arguments != null && arguments.Length > 0)
-                parameters = string.Join(" ", arguments.Select(a => a.ToString()).ToArray());
+                parameters = string.Join(" ", arguments.Select(a => Convert.ToString(a, System.Globalization.CultureInfo.InvariantCulture)).ToArray());
 
             // Interlocked keeps IDs unique when commands are sent from several threads. The reply
             // carries this ID back for matching.
             Command command = new Command(System.Threading.Interlocked.Increment(ref commandID), cmdType, cmd, parameters);
-            pipe.Input(string.Format("{0}{1}", command.GetFullText(), CRLF));
             processingCommands.AddOrUpdate(command.CommandID, command, (int k, Command v) => { return command; });
+            pipe.Input(string.Format("{0}{1}", command.GetFullText(), CRLF));
             return command;
         }
 
