@@ -84,15 +84,13 @@ namespace System.Windows.Media.Imaging
             int sw = source.PixelWidth, sh = source.PixelHeight;
             int[] src = new int[sw * sh];
             source.CopyPixels(src, sw * 4, 0);
-            // Width and Height of the source rect are in device-independent units; scale them to pixels.
-            double kx = sw / source.Width, ky = sh / source.Height;
             Draw(bmp, (px, w, h) =>
             {
                 for (int y = Math.Max(0, (int)destRect.Top); y < Math.Min(h, (int)destRect.Bottom); y++)
                     for (int x = Math.Max(0, (int)destRect.Left); x < Math.Min(w, (int)destRect.Right); x++)
                     {
-                        int sx = (int)((sourceRect.Left + (x - destRect.Left) * sourceRect.Width / destRect.Width) * kx);
-                        int sy = (int)((sourceRect.Top + (y - destRect.Top) * sourceRect.Height / destRect.Height) * ky);
+                        int sx = (int)(sourceRect.Left + (x - destRect.Left) * sourceRect.Width / destRect.Width);
+                        int sy = (int)(sourceRect.Top + (y - destRect.Top) * sourceRect.Height / destRect.Height);
                         if (sx < 0 || sy < 0 || sx >= sw || sy >= sh)
                             continue;
                         px[y * w + x] = Over(src[sy * sw + sx], px[y * w + x]);
