@@ -116,6 +116,22 @@ namespace Tests.renbeRo
         }
 
         [Fact]
+        public void ASwapMessageWaitsWhileAnotherThreadChangesThePeers()
+        {
+            using (ActivePeerService service = Processors.PeerService())
+            {
+                object peers = typeof(ActivePeerService).GetField("activePeers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
+                System.Threading.Tasks.Task<MSwap> built;
+                lock (peers)   // as AddPeerInfo and RemovePeerInfo hold it
+                {
+                    built = System.Threading.Tasks.Task.Run(() => service.CreateSwapMessage(10, 0));
+                    Assert.False(built.Wait(500));
+                }
+                Assert.True(built.Wait(5000));
+            }
+        }
+
+        [Fact]
         public void PeersEncodeAndDecode()
         {
             using (ActivePeerService service = Processors.PeerService())

@@ -81,7 +81,7 @@ namespace Dalrarel.renbeRo.Core
     public List<Connection> GetEstablishedConnections()
     {
       List<Connection> established = new List<Connection>();
-      Connection killed = null;
+      List<Connection> killed = new List<Connection>();
       lock (connections)
       {
         foreach (Connection c in connections)
@@ -97,19 +97,19 @@ namespace Dalrarel.renbeRo.Core
             {
               //目前只有MagicUdpConnection有这种情况
               //删除非连接的联系对象
-              killed = c;
+              killed.Add(c);
             }
           }
           else
           {//目前只有MagicUdpConnection有这种情况
-            killed = c;
+            killed.Add(c);
           }
         }
 
         //清除死连接对象
-        if (killed != null)
+        foreach (Connection c in killed)
         {
-          connections.Remove(killed);
+          connections.Remove(c);
         }
       }
       return established;
@@ -169,22 +169,25 @@ namespace Dalrarel.renbeRo.Core
 
     public void ConnectionEstablished(Connection connection)
     {
-      if (FindConnectionByPeerID(connection.Peer.PeerID) == null)
+      lock (connections)
       {
-        MPeer myInfo = ActivePeerService.TheActivePeerService.MyPeerInfo;
-        MInitialize init = new MInitialize();
-        init.PeerID = myInfo.InstanceID;
-        init.UDPPort = myInfo.ServicePort;
-        init.TCPPort = myInfo.ExtServicePort;
-        init.ApplicationVersion = GT.AssemblyVersion.ToString();
-        init.ProtocolVersion = 10;
-        init.CompatiblePV = 10;
-        //先发送协议版本消息，验证全才继续后面的处理
-        apService.SendMessageOut(connection, init);
-
-        lock (connections)
+        if (FindConnectionByPeerID(connection.Peer.PeerID) == null)
         {
-          connections.Add(connection);
+          MPeer myInfo = ActivePeerService.TheActivePeerService.MyPeerInfo;
+          MInitialize init = new MInitialize();
+          init.PeerID = myInfo.InstanceID;
+          init.UDPPort = myInfo.ServicePort;
+          init.TCPPort = myInfo.ExtServicePort;
+          init.ApplicationVersion = GT.AssemblyVersion.ToString();
+          init.ProtocolVersion = 10;
+          init.CompatiblePV = 10;
+          //先发送协议版本消息，验证全才继续后面的处理
+          apService.SendMessageOut(connection, init);
+
+          lock (connections)
+          {
+            connections.Add(connection);
+          }
         }
       }
     }

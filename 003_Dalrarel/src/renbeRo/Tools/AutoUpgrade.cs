@@ -83,7 +83,7 @@ namespace Dalrarel.renbeRo.Tools
         {
             newFileVersion = string.Empty;
             Uri baseUri = new Uri("http://www.update-server.example/renbeRo/upgrade/");
-            WebClient wc = new WebClient();
+            using WebClient wc = new WebClient();
             string response = wc.DownloadString(new Uri(baseUri, "check/" + GT.AssemblyVersion.ToString()));
             if (string.IsNullOrEmpty(response))
                 return null;

@@ -348,7 +348,7 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
                         continue;
 
                     this.DirectSend(pi.IP, pi.UDPPort, ms);
-                    if (--max < 0)
+                    if (--max < 1)
                     {
                         break;
                     }
@@ -392,7 +392,7 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
         internal MSwap CreateSwapMessage(int max, int time)
         {
             List<PeerInfo> result = new List<PeerInfo>();
-            lock (activePeers.Values)
+            lock (activePeers)
             {
                 foreach (PeerInfo pi in activePeers.Values)
                 {

@@ -55,7 +55,7 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
                 return;
             }
 
-            int col = ipport.IndexOf(":");
+            int col = ipport.LastIndexOf(":");
             if (col < 0)
             {
                 return;

@@ -72,7 +72,7 @@ namespace Dalrarel.renbeRo.Core.SharePublish
       {
         return false;
       }
-      return filename.ToUpper().StartsWith(this.shareFolder.ToUpper());
+      return filename.ToUpper().StartsWith(this.shareFolder.ToUpper() + Path.DirectorySeparatorChar);
     }
 
     internal bool AddShareFile(string sourceShareFile)
@@ -190,7 +190,10 @@ namespace Dalrarel.renbeRo.Core.SharePublish
         List<Tasks.Task> tasks = Tasks.TransferService.TheTransferService.CopyTasks();
         foreach (Tasks.Task task in tasks)
         {
-          pPMsgs.Add(CreatePublishMessage(PublishType.ByTransferTask, task));
+          if (task.StartTime > gpm.TransferStartTime)
+          {
+            pPMsgs.Add(CreatePublishMessage(PublishType.ByTransferTask, task));
+          }
         }
       }
       foreach (MPublish pMsg in pPMsgs)

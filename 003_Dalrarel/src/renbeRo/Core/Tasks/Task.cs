@@ -675,8 +675,8 @@ namespace Dalrarel.renbeRo.Core.Tasks
                 RenbeRoLog.Log(Module.TransferTasks, LogType.Hint, string.Format("已成功下载了文件{0}的数据块{1}", this.FileName, piece.PieceID));
 
                     // The piece is written at its offset in the temp file, computed as PieceID
-                    // times PieceSize.
-                    PieceDiskIO.SavePiece(piece, TempDownloadFile, piece.PieceID * PieceSize);
+                    // times PieceSize in long, so offsets beyond 2 GB do not overflow.
+                    PieceDiskIO.SavePiece(piece, TempDownloadFile, (long)piece.PieceID * PieceSize);
 
                     lock (downPieces)
                     {
@@ -697,9 +697,16 @@ namespace Dalrarel.renbeRo.Core.Tasks
 
                         foreach (PieceTag pt in pieceTags.Values)
                         {
-                            // Matching by hash marks every tag with the same hash as Ready.
+                            // Matching by hash marks every tag with the same hash as Ready, so the
+                            // same data is written at each such tag's offset too and counted once
+                            // for each tag that was still Empty.
                             if (pt.PieceHash == piece.PieceHash)
                             {
+                                if (pt.PieceID != piece.PieceID && pt.Status != PieceStatus.Ready)
+                                {
+                                    PieceDiskIO.SavePiece(piece, TempDownloadFile, (long)pt.PieceID * PieceSize);
+                                    if (pt.Status == PieceStatus.Empty) Interlocked.Add(ref realFinished, piece.Length);
+                                }
                                 pt.Status = PieceStatus.Ready;
                             }
 

@@ -169,7 +169,12 @@ namespace Dalrarel.renbeRo.Core.Tasks
                     {
                         File.Move(task.TempDownloadFile, desFilename);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        // The download stays whole in its temp file and is not reported as completed.
+                        RenbeRoLog.Log(Module.TransferTasks, LogType.Error, ex);
+                        return;
+                    }
                 }
             }
             TaskChangedNotify(task, TaskEvent.TaskCompleted);
@@ -388,8 +393,8 @@ namespace Dalrarel.renbeRo.Core.Tasks
                     ret = true;
                 }
                 catch { }
+                TaskChangedNotify(task, TaskEvent.TaskRemoved);
             }
-            TaskChangedNotify(task, TaskEvent.TaskRemoved);
             return ret;
         }
 
