@@ -169,22 +169,23 @@ namespace Dalrarel.renbeRo.Core
 
     public void ConnectionEstablished(Connection connection)
     {
-      lock (connections)
+      if (FindConnectionByPeerID(connection.Peer.PeerID) == null)
       {
-        if (FindConnectionByPeerID(connection.Peer.PeerID) == null)
-        {
-          MPeer myInfo = ActivePeerService.TheActivePeerService.MyPeerInfo;
-          MInitialize init = new MInitialize();
-          init.PeerID = myInfo.InstanceID;
-          init.UDPPort = myInfo.ServicePort;
-          init.TCPPort = myInfo.ExtServicePort;
-          init.ApplicationVersion = GT.AssemblyVersion.ToString();
-          init.ProtocolVersion = 10;
-          init.CompatiblePV = 10;
-          //先发送协议版本消息，验证全才继续后面的处理
-          apService.SendMessageOut(connection, init);
+        MPeer myInfo = ActivePeerService.TheActivePeerService.MyPeerInfo;
+        MInitialize init = new MInitialize();
+        init.PeerID = myInfo.InstanceID;
+        init.UDPPort = myInfo.ServicePort;
+        init.TCPPort = myInfo.ExtServicePort;
+        init.ApplicationVersion = GT.AssemblyVersion.ToString();
+        init.ProtocolVersion = 10;
+        init.CompatiblePV = 10;
+        //先发送协议版本消息，验证全才继续后面的处理
+        apService.SendMessageOut(connection, init);
 
-          lock (connections)
+        lock (connections)
+        {
+          //检查与加入在同一把锁里，同一用户的连接只加入一次
+          if (FindConnectionByPeerID(connection.Peer.PeerID) == null)
           {
             connections.Add(connection);
           }
