@@ -25,14 +25,11 @@ namespace Tests.renbeRo
                 Processors.Process(service, conn.Sent.Dequeue());
         }
 
-        [Fact]
-        public void DownloadOfASharedFileSurvivesSaveAndLoadAndLandsInTheShareFolder()
+        /// <summary>Shares data as source.bin in root/share, the configured share folder, and waits for its hashes.</summary>
+        static ShareManager ShareFile(string root, byte[] data, out ShareEntity se)
         {
-            string root = Path.Combine(RenbeRoTestHome.ConfigHome, "task-" + Guid.NewGuid().ToString("N"));
             string share = Path.Combine(root, "share");
             Directory.CreateDirectory(share);
-            byte[] data = new byte[ShareEntity.DEFAULT_PIECE_LENGTH + 100000];
-            new Random(4).NextBytes(data);
             File.WriteAllBytes(Path.Combine(share, "source.bin"), data);
             using (renbeRoConfig config = new renbeRoConfig())
             {
@@ -42,7 +39,19 @@ namespace Tests.renbeRo
             ShareManager manager = new ShareManager(null, share);
             for (int i = 0; i < 200 && manager.CloneShareEntities().Count == 0; i++)
                 System.Threading.Thread.Sleep(50);
-            ShareEntity se = Assert.Single(manager.CloneShareEntities());
+            se = Assert.Single(manager.CloneShareEntities());
+            return manager;
+        }
+
+        [Fact]
+        public void DownloadOfASharedFileSurvivesSaveAndLoadAndLandsInTheShareFolder()
+        {
+            string root = Path.Combine(RenbeRoTestHome.ConfigHome, "task-" + Guid.NewGuid().ToString("N"));
+            string share = Path.Combine(root, "share");
+            byte[] data = new byte[ShareEntity.DEFAULT_PIECE_LENGTH + 100000];
+            new Random(4).NextBytes(data);
+            ShareEntity se;
+            ShareManager manager = ShareFile(root, data, out se);
 
             using (TransferService service = new TransferService(new FakeGate(), 10, 10))
             {
@@ -100,18 +109,11 @@ namespace Tests.renbeRo
         {
             string root = Path.Combine(RenbeRoTestHome.ConfigHome, "task-" + Guid.NewGuid().ToString("N"));
             string share = Path.Combine(root, "share");
-            Directory.CreateDirectory(share);
             byte[] data = new byte[2 * ShareEntity.DEFAULT_PIECE_LENGTH + 100];
             new Random(20).NextBytes(data);
             Array.Copy(data, 0, data, ShareEntity.DEFAULT_PIECE_LENGTH, ShareEntity.DEFAULT_PIECE_LENGTH);   // pieces 0 and 1 alike
-            File.WriteAllBytes(Path.Combine(share, "source.bin"), data);
-            using (renbeRoConfig config = new renbeRoConfig())
-                config.ShareFolder = share;
-            Task.DownloadFolder = Path.Combine(root, "down");
-            ShareManager manager = new ShareManager(null, share);
-            for (int i = 0; i < 200 && manager.CloneShareEntities().Count == 0; i++)
-                System.Threading.Thread.Sleep(50);
-            ShareEntity se = Assert.Single(manager.CloneShareEntities());
+            ShareEntity se;
+            ShareManager manager = ShareFile(root, data, out se);
 
             using (TransferService service = new TransferService(new FakeGate(), 10, 10))
             {
