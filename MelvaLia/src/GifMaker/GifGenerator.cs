@@ -35,8 +35,8 @@ namespace MelvaLia.GifMaker {
                 MemoryStream memStream = new MemoryStream();
                 frames[y].Save(memStream, ImageFormat.Gif);
 
-                var decoder = BitmapFrame.Create(memStream);
-                encoder.Frames.Add(decoder);
+                var frame = BitmapFrame.Create(memStream);
+                encoder.Frames.Add(frame);
             }
 
             // The file must be closed before ModificarGif reopens and rewrites it.
