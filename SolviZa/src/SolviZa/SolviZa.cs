@@ -2,7 +2,6 @@ namespace SolviZa
 {
     using NLog;
     using System;
-    using System.Runtime.CompilerServices;
     using System.ServiceProcess;
     using global::SolviZa.ServiceCore;
 
