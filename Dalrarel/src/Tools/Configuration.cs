@@ -1,9 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 using System.IO;
-using System.Collections;
 
 namespace Dalrarel.Tools
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Specialized;
 using System.Net;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 

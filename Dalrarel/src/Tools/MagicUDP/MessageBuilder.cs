@@ -2,7 +2,6 @@ namespace Dalrarel.Tools.MagicUDP
 {
     using System;
     using System.Runtime.InteropServices;
-    using System.Timers;
 
     internal class MessageBuilder
     {

@@ -5,7 +5,6 @@ namespace Dalrarel.Tools.MagicUDP
     using System.Net;
     using System.Runtime.InteropServices;
     using System.Text;
-    using System.Timers;
 
     internal class Peer : IDisposable
     {
