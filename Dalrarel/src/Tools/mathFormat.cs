@@ -24,14 +24,14 @@ namespace Dalrarel.Tools
         }
 
         /// <summary>
-        /// With NoTailingDecimalZero the "g" format drops trailing zeros and grouping, and digits
+        /// With noTrailingDecimalZero the "g" format drops trailing zeros and grouping, and digits
         /// is then ignored; otherwise "n" pads to exactly digits decimals.
         /// </summary>
-        internal static string Format(double d, int digits, bool NoTailingDecimalZero)
+        internal static string Format(double d, int digits, bool noTrailingDecimalZero)
         {
             NumberFormatInfo nfi = new NumberFormatInfo();
             nfi.NumberDecimalDigits = digits;
-            if (NoTailingDecimalZero)
+            if (noTrailingDecimalZero)
             {
                 return d.ToString("g", nfi);
             }
@@ -41,9 +41,9 @@ namespace Dalrarel.Tools
             }
         }
 
-        internal static string Format(float f, int digits, bool NoTailingDecimalZero)
+        internal static string Format(float f, int digits, bool noTrailingDecimalZero)
         {
-            return Format((double)f, digits, NoTailingDecimalZero);
+            return Format((double)f, digits, noTrailingDecimalZero);
         }
 
         internal static string Format(double d, int digits)
@@ -56,14 +56,14 @@ namespace Dalrarel.Tools
             return Format((double)f, digits);
         }
 
-        internal static string PlainFormat(double d, int digits, bool NoTailingDecimalZero)
+        internal static string PlainFormat(double d, int digits, bool noTrailingDecimalZero)
         {
             NumberFormatInfo nfi = new NumberFormatInfo();
             // A group size of 0 turns off thousands grouping, so 1234.5 with 2 digits gives
             // "1234.50".
             nfi.NumberGroupSizes = new int[] { 0 };
             nfi.NumberDecimalDigits = digits;
-            if (NoTailingDecimalZero)
+            if (noTrailingDecimalZero)
             {
                 return d.ToString("g", nfi);
             }
@@ -73,9 +73,9 @@ namespace Dalrarel.Tools
             }
         }
 
-        internal static string PlainFormat(float f, int digits, bool NoTailingDecimalZero)
+        internal static string PlainFormat(float f, int digits, bool noTrailingDecimalZero)
         {
-            return PlainFormat((double)f, digits, NoTailingDecimalZero);
+            return PlainFormat((double)f, digits, noTrailingDecimalZero);
         }
 
         internal static string PlainFormat(double d, int digits)
