@@ -328,7 +328,7 @@ namespace Dalrarel.Tools
         }
         internal void SetInt(string section, string key, int v)
         {
-            SetLong(section, key, (long)v);
+            SetLong(section, key, v);
         }
         internal int GetInt(string key)
         {
@@ -364,7 +364,7 @@ namespace Dalrarel.Tools
         }
         internal void SetFloat(string section, string key, float v)
         {
-            SetDouble(section, key, (double)v);
+            SetDouble(section, key, v);
         }
         internal float GetFloat(string key)
         {

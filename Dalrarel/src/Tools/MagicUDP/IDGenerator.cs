@@ -14,7 +14,7 @@ namespace Dalrarel.Tools.MagicUDP
             Int32 index = 0;
             foreach (byte bit in gid)
             {
-                Int64 l = (Int64)bit;
+                Int64 l = bit;
                 result = result ^ (l << (index++ % 8 * 8));
             }
 
