@@ -72,9 +72,9 @@ namespace Dalrarel.Tools.MagicUDP
             Marshal.Copy(pHead, buffer, 0, Chunk.HEAD_LENGTH);
         }
 
-        internal static void HeadFromBytes(byte[] bff, IntPtr pHead, ref ChunkHead head)
+        internal static void HeadFromBytes(byte[] buffer, IntPtr pHead, ref ChunkHead head)
         {
-            Marshal.Copy(bff, 0, pHead, Chunk.HEAD_LENGTH);
+            Marshal.Copy(buffer, 0, pHead, Chunk.HEAD_LENGTH);
             head = (ChunkHead)Marshal.PtrToStructure(pHead, typeof(ChunkHead));
         }
     }
