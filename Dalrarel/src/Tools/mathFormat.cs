@@ -151,11 +151,11 @@ namespace Dalrarel.Tools
         /// </summary>
         internal static string SmartFormat(long size, string unit)
         {
-            long Size = Math.Abs(size);
-            if (Size < 6 * 1024) { return Format(size) + unit; }
-            else if (Size < 6 * 1024 * 1024) { return Format(size / 1024) + "K" + unit; }
-            else if (Size < 6L * 1024L * 1024L * 1024L) { return Format(size / 1024 / 1024) + "M" + unit; }
-            else if (Size < 6L * 1024L * 1024L * 1024L * 1024L) { return Format(size / 1024 / 1024 / 1024) + "G" + unit; }
+            long absSize = Math.Abs(size);
+            if (absSize < 6 * 1024) { return Format(size) + unit; }
+            else if (absSize < 6 * 1024 * 1024) { return Format(size / 1024) + "K" + unit; }
+            else if (absSize < 6L * 1024L * 1024L * 1024L) { return Format(size / 1024 / 1024) + "M" + unit; }
+            else if (absSize < 6L * 1024L * 1024L * 1024L * 1024L) { return Format(size / 1024 / 1024 / 1024) + "G" + unit; }
             else { return Format(size / 1024 / 1024 / 1024 / 1024) + "T" + unit; }
         }
 
