@@ -117,7 +117,7 @@ namespace Dalrarel.Tools
             return (float)MathFormat.ToDouble(text, digits);
         }
 
-        internal static float ToFloatdef(string text, int digits, float def)
+        internal static float ToFloatDef(string text, int digits, float def)
         {
             try
             {
