@@ -120,7 +120,7 @@ namespace Dalrarel.Tools
                                     list.Add(new DotNetVersion()
                                     {
                                         Version = new Version(2, 0),
-                                        ServicePack = GetServicdPackNumber(regKey, subkeyName),
+                                        ServicePack = GetServicePackNumber(regKey, subkeyName),
                                         IsFullVersion = true
                                     });
                                 }
@@ -129,7 +129,7 @@ namespace Dalrarel.Tools
                                     list.Add(new DotNetVersion()
                                     {
                                         Version = new Version(3, 0),
-                                        ServicePack = GetServicdPackNumber(regKey, subkeyName),
+                                        ServicePack = GetServicePackNumber(regKey, subkeyName),
                                         IsFullVersion = true
                                     });
                                 }
@@ -138,7 +138,7 @@ namespace Dalrarel.Tools
                                     list.Add(new DotNetVersion()
                                     {
                                         Version = new Version(3, 5),
-                                        ServicePack = GetServicdPackNumber(regKey, subkeyName),
+                                        ServicePack = GetServicePackNumber(regKey, subkeyName),
                                         IsFullVersion = true
                                     });
                                 }
@@ -275,13 +275,13 @@ namespace Dalrarel.Tools
             return list;
         }
 
-        private int GetServicdPackNumber(RegistryKey regKey, string subkeyName)
+        private int GetServicePackNumber(RegistryKey regKey, string subkeyName)
         {
             try
             {
-                using (RegistryKey regKeyv35sp1 = regKey.OpenSubKey(subkeyName))
+                using (RegistryKey subKey = regKey.OpenSubKey(subkeyName))
                 {
-                    object regObject = regKeyv35sp1.GetValue("SP");
+                    object regObject = subKey.GetValue("SP");
                     return (int)regObject;
                 }
             }
