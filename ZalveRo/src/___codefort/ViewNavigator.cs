@@ -25,7 +25,7 @@ namespace ___codefort
         /// <summary>
         /// 显示首页：每个新对局菜单项一个按钮
         /// </summary>
-        internal void adj()
+        internal void ShowHome()
         {
             StackPanel menu = new StackPanel { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
             foreach (MNewGameMenuItem item in newGameMenu)

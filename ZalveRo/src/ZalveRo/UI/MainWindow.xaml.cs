@@ -28,7 +28,7 @@ namespace ZalveRo.UI
             firstActivation = true;
             this.InitializeComponent();
             navigator = new ViewNavigator(rootGrid, topBar);
-            navigator.adj();            
+            navigator.ShowHome();            
             MainWindow.TheMainWindow = this;
             if (anyKeyHandler == null)
                 anyKeyHandler = new KeyEventHandler(AnyKeyDown);
@@ -84,7 +84,7 @@ namespace ZalveRo.UI
 
         private void HomeButton_Click(object sender, RoutedEventArgs e)
         {
-            navigator.adj();
+            navigator.ShowHome();
         }
         
         private void AboutButton_Click(object sender, RoutedEventArgs e)
