@@ -44,7 +44,7 @@ namespace ___codefort
         {
             try
             {
-                GameManager.TheGameManager.NewGmae(new MNewGame
+                GameManager.TheGameManager.NewGame(new MNewGame
                 {
                     GameName = item.Title,
                     BoardSize = item.BoardSize,

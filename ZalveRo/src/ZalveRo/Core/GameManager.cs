@@ -28,7 +28,7 @@ namespace ZalveRo.Core
         /// </summary>
         /// <param name="newGameInfo">The new game info.</param>
         /// <returns></returns>
-        internal bool NewGmae(MNewGame newGameInfo)
+        internal bool NewGame(MNewGame newGameInfo)
         {
             // Locking on this instance keeps two new-game requests from interleaving the dispose,
             // clear and add steps.
