@@ -7,7 +7,7 @@ using ZalveRo.UI;
 namespace ZalveRo
 {
     /// <summary>
-    /// 程序入口：打开主窗口。主窗口首次激活时调用mq()启动游戏管理器和本机节点，程序退出时释放它们。
+    /// 程序入口：打开主窗口。主窗口首次激活时调用StartGameManagerAndNode()启动游戏管理器和本机节点，程序退出时释放它们。
     /// </summary>
     public class App : Application
     {
@@ -23,7 +23,7 @@ namespace ZalveRo
             app.Run(new MainWindow());
         }
 
-        internal static void mq()
+        internal static void StartGameManagerAndNode()
         {
             gameManager = new GameManager();
             node = new LorvotraNode();

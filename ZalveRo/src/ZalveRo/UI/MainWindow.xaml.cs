@@ -53,7 +53,7 @@ namespace ZalveRo.UI
             if (firstActivation) 
             {
                 firstActivation = false;
-                App.mq();
+                App.StartGameManagerAndNode();
 
                 Title = My.Resources.Application.ProductName;
                 if (AppInfo.si < 20170101)
