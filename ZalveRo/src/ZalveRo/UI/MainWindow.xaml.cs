@@ -43,7 +43,7 @@ namespace ZalveRo.UI
         {
             try
             {
-                PlayGameCtrl.Instance.Board2.abn(e.Key);
+                PlayGameCtrl.Instance.Board2.HandleKey(e.Key);
             }
             catch { }
         }
@@ -103,7 +103,7 @@ namespace ZalveRo.UI
             {
                 if ((object)PlayGameCtrl.Instance!=null && PlayGameCtrl.Instance.IsBusy)
                 {
-                    PlayGameCtrl.Instance.Board2.abn(e.Key);
+                    PlayGameCtrl.Instance.Board2.HandleKey(e.Key);
                 }
             }
             catch { }

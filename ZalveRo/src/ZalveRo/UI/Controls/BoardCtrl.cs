@@ -59,7 +59,7 @@ namespace ZalveRo.UI.Controls
             image.Source = painter.GetImage();
         }
 
-        internal void abn(Key key)
+        internal void HandleKey(Key key)
         {
             if (painter == null)
                 return;
