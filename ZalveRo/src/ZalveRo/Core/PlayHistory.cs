@@ -25,7 +25,7 @@ namespace ZalveRo.Core
         internal void Add(PointStatus color, Position point)
         {
             // Play order is one past the current head, so the first move gets 1.
-            var node = new MPlayNode(CurrentPoint + 1, color == PointStatus.Black, (int)point.X, (int)point.Y, false);
+            var node = new MPlayNode(CurrentPoint + 1, color == PointStatus.Black, point.X, point.Y, false);
             // The first move added becomes the root and is never replaced.
             if (root == null)
             {

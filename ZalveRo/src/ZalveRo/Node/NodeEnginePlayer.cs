@@ -8,7 +8,7 @@ namespace ZalveRo.Node
 	class NodeEnginePlayer : EnginePlayer
 	{
 		private EngineTask engineTask = null;
-		private Position thinkoutPosition = (Position)null;
+		private Position thinkoutPosition = null;
 		private float? engineCalcautedScore = null;
 
 
@@ -50,7 +50,7 @@ namespace ZalveRo.Node
                 TaskType tType = this.engineTask.TaskType;
                 if (tType.HasFlag(TaskType.PlayBlack) || tType.HasFlag(TaskType.PlayWhite))
                 {
-                    if (this.thinkoutPosition == (Position)null)
+                    if (this.thinkoutPosition == null)
                         return;
                 }
 

@@ -101,7 +101,7 @@ namespace ZalveRo.UI
         {
             try
             {
-                if ((object)PlayGameCtrl.Instance!=null && PlayGameCtrl.Instance.IsBusy)
+                if (PlayGameCtrl.Instance!=null && PlayGameCtrl.Instance.IsBusy)
                 {
                     PlayGameCtrl.Instance.Board2.HandleKey(e.Key);
                 }

@@ -7,7 +7,7 @@ namespace ZalveRo.Engines.GTP
     {
         internal static string ToGTPPosition(Position position)
         {
-            return ToGTPPosition((int)position.X, (int)position.Y);
+            return ToGTPPosition(position.X, position.Y);
         }
 
         /// <summary>
