@@ -30,8 +30,7 @@ namespace ZalveRo.Common
 					Directory.CreateDirectory(logFolder);
 			}
 
-			String fName = Path.Combine(logFolder, String.Format("{0}.log", DateTime.UtcNow.ToString("yyyy-MM-dd")));
-			return fName;
+			return Path.Combine(logFolder, String.Format("{0}.log", DateTime.UtcNow.ToString("yyyy-MM-dd")));
 		}
 
 		public static void Log(LogType lType, string msg)

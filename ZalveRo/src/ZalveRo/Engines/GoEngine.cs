@@ -142,8 +142,7 @@ namespace ZalveRo.Engines
             var task = this.lastProcessTask;
             if (task != null)
                 this.AddTask(task);
-            string strErr = "Engine Internal Error, restart of process last task.";
-            LocalLogger.Log(strErr);
+            LocalLogger.Log("Engine Internal Error, restart of process last task.");
             LocalLogger.Log(exception);
         }
 
