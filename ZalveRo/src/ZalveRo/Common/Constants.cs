@@ -1,10 +1,5 @@
 namespace ZalveRo.Common
 {
-    /// <summary>
-    /// Stone.IsPass and IsResign test the literals -1 and -2, not POINT_VALUE_PASS and
-    /// POINT_VALUE_RESIGN, so changing these constants alone does not change how stones are
-    /// classified.
-    /// </summary>
     public class Constants
     {
         #region Work with Startup Window

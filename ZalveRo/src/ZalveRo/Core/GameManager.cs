@@ -1,4 +1,5 @@
 using System.Linq;
+using ZalveRo.Common;
 using ZalveRo.Core.Board;
 using ZalveRo.Engines;
 using ZalveRo.Models;
@@ -146,7 +147,7 @@ namespace ZalveRo.Core
         internal void UserPass()
         {
             // (-1, -1) is the pass value, the same one CoordinationConverter gives for "PASS".
-            this.UserInput(new Position(-1, -1));
+            this.UserInput(new Position(Constants.POINT_VALUE_PASS, Constants.POINT_VALUE_PASS));
         }
 
         /// <summary>
@@ -155,7 +156,7 @@ namespace ZalveRo.Core
         internal void UserResign()
         {
             // (-2, -2) is the resign value, matching CoordinationConverter's "RESIGN".
-            this.UserInput(new Position(-2, -2));
+            this.UserInput(new Position(Constants.POINT_VALUE_RESIGN, Constants.POINT_VALUE_RESIGN));
         }
     }
 }

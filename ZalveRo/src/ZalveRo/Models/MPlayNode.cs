@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ZalveRo.Common;
 
 namespace ZalveRo.Models
 {
@@ -15,8 +16,8 @@ namespace ZalveRo.Models
 			this.IsBlack = isBlack;
 			this.X = x;
 			this.Y = y;
-			this.IsPass = (x == -1 || y == -1);
-			this.IsResign = (x == -2 || y == -2);
+			this.IsPass = (x == Constants.POINT_VALUE_PASS || y == Constants.POINT_VALUE_PASS);
+			this.IsResign = (x == Constants.POINT_VALUE_RESIGN || y == Constants.POINT_VALUE_RESIGN);
 
 			this.PlayUtcTime = DateTime.UtcNow;
 			this.IsTrunk = true;

@@ -2,6 +2,8 @@ namespace ZalveRo.Core.Board
 {
     using System;
 
+    using ZalveRo.Common;
+
     class Stone : Position
     {
         public Stone(PointStatus color, int x = 0, int y = 0, int playOrder = -1)
@@ -20,7 +22,7 @@ namespace ZalveRo.Core.Board
             get
             {
                 // Either coordinate at -1 marks a pass.
-                return (X == -1 || Y == -1);
+                return (X == Constants.POINT_VALUE_PASS || Y == Constants.POINT_VALUE_PASS);
             }
         }
 
@@ -28,7 +30,7 @@ namespace ZalveRo.Core.Board
         {
             get
             {
-                return (X == -2 || Y == -2);
+                return (X == Constants.POINT_VALUE_RESIGN || Y == Constants.POINT_VALUE_RESIGN);
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using ZalveRo.Common;
 using ZalveRo.Core.Board;
 
 namespace ZalveRo.Engines.GTP
@@ -36,11 +37,11 @@ namespace ZalveRo.Engines.GTP
             gtpCoord = gtpCoord.Trim().ToUpper();
             if (gtpCoord == "PASS")
             {
-                return new Position(-1, -1);
+                return new Position(Constants.POINT_VALUE_PASS, Constants.POINT_VALUE_PASS);
             }
             if (gtpCoord == "RESIGN")
             {
-                return new Position(-2, -2);
+                return new Position(Constants.POINT_VALUE_RESIGN, Constants.POINT_VALUE_RESIGN);
             }
 
             var x = X_TEXT.IndexOf(gtpCoord[0]);
