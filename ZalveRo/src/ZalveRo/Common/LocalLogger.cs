@@ -25,7 +25,7 @@ namespace ZalveRo.Common
 			if (String.IsNullOrEmpty(logFolder))
 			{
 				// Resolved once and cached. The folder is created on first use.
-				logFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ZalveRoLog");
+				logFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Constants.LOCAL_LOG_FOLDER);
 				if (Directory.Exists(logFolder) == false)
 					Directory.CreateDirectory(logFolder);
 			}
