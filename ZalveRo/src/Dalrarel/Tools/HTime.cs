@@ -39,9 +39,9 @@ namespace Dalrarel.Tools
         
         internal static DateTime XMTimeToDateTime(int time)
         {
-            // Seconds times 10,000,000 gives 100 ns ticks. The long cast keeps 3600 s →
-            // 36,000,000,000 ticks from overflowing int.
-            return XMTimeBase + new TimeSpan(time*(long) 10000000);
+            // Seconds times TicksPerSecond gives 100 ns ticks. TicksPerSecond is a long, which
+            // keeps 3600 s → 36,000,000,000 ticks from overflowing int.
+            return XMTimeBase + new TimeSpan(time * TimeSpan.TicksPerSecond);
         }
 
 
@@ -66,7 +66,7 @@ namespace Dalrarel.Tools
         
         internal static DateTime DDTimeToDateTime(int time)
         {
-            return DDTimeBase + new TimeSpan(time*(long) 10000000);
+            return DDTimeBase + new TimeSpan(time * TimeSpan.TicksPerSecond);
         }
     }
 }
