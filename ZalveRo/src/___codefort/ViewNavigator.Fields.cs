@@ -5,25 +5,11 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.Versioning;
 using System.Threading;
-using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media.Effects;
-using System.Windows.Media.Media3D;
-using NLog;
-using System.Windows.Controls.Primitives;
-using System.Windows.Markup;
 using System.Management;
 
 
-using AccessControl = System.Windows.Controls.Control;
-
-using ZalveRo;
-
-using ZalveRo.UI;
 using ZalveRo.UI.Controls;
-using ___codefort;
-using ZalveRo.Engines.IO;
-using WPF = System.Windows.Controls;
 
 namespace ___codefort
 { 

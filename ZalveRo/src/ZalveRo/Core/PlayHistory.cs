@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ZalveRo.Core.Board;
-using System.Windows.Documents;
 using ZalveRo.Models;
 
 namespace ZalveRo.Core

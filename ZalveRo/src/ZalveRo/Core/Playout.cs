@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ZalveRo.Core.Board;
 using ZalveRo.Models;
-using ZalveRo.Node;
 using ZalveRo.UI;
 
 namespace ZalveRo.Core

@@ -2,8 +2,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using ZalveRo.Common;
-using ZalveRo.Core.Board;
-using ZalveRo.Engines.GTP;
 using ZalveRo.Models;
 
 namespace ZalveRo.Engines

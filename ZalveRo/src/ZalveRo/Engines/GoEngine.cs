@@ -1,5 +1,4 @@
 using ZalveRo.Common;
-using ZalveRo.Core;
 using ZalveRo.Core.Board;
 using ZalveRo.Engines.GTP;
 using ZalveRo.Models;

@@ -1,4 +1,3 @@
-using ZalveRo.Core;
 using ZalveRo.Engines;
 
 namespace ZalveRo.Models

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using ZalveRo.Core;
 using ZalveRo.Core.Board;
 
 namespace ZalveRo.Models

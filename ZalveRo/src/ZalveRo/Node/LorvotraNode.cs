@@ -1,4 +1,3 @@
-using NLog;
 using System;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;

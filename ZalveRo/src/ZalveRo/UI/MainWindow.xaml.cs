@@ -1,16 +1,11 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 
 using MahApps.Metro.Controls;
-using System.Windows.Threading;
-using ZalveRo.Engines;
 using ZalveRo.UI.Controls;
 using System.Diagnostics;
-using NLog;
 using ___codefort;
 
 

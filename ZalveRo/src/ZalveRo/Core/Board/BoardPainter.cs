@@ -2,11 +2,8 @@ namespace ZalveRo.Core.Board
 {
     using System;
     using System.Collections.Generic;
-    using System.Linq;
     using System.Windows;
     using System.Windows.Media.Imaging;
-
-    using ZalveRo.Common;
 
     class BoardPainter
     {

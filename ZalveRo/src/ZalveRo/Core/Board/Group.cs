@@ -4,8 +4,6 @@ namespace ZalveRo.Core.Board
     using System.Collections.Generic;
     using System.Linq;
 
-    using ZalveRo.Core.Board;
-
     class Group
     {
         PointStatus stoneColor;

@@ -1,4 +1,3 @@
-using System;
 using ZalveRo.Common;
 using ZalveRo.Core.Board;
 

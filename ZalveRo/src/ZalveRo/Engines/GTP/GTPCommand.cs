@@ -1,4 +1,3 @@
-using System;
 
 namespace ZalveRo.Engines.GTP
 {

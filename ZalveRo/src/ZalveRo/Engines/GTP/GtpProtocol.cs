@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using ZalveRo.Core.Board;
 using ZalveRo.Engines.IO;
 using ZalveRo.Models;
