@@ -25,13 +25,12 @@ namespace ZalveRo.Common
 			if (String.IsNullOrEmpty(logFolder))
 			{
 				// Resolved once and cached. The folder is created on first use.
-				logFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ZalveRoLog");
+				logFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Constants.LOCAL_LOG_FOLDER);
 				if (Directory.Exists(logFolder) == false)
 					Directory.CreateDirectory(logFolder);
 			}
 
-			String fName = Path.Combine(logFolder, String.Format("{0}.log", DateTime.UtcNow.ToString("yyyy-MM-dd")));
-			return fName;
+			return Path.Combine(logFolder, String.Format("{0}.log", DateTime.UtcNow.ToString("yyyy-MM-dd")));
 		}
 
 		public static void Log(LogType lType, string msg)

@@ -1,5 +1,4 @@
 using ZalveRo.Common;
-using ZalveRo.Core;
 using ZalveRo.Core.Board;
 using ZalveRo.Engines.GTP;
 using ZalveRo.Models;
@@ -142,8 +141,7 @@ namespace ZalveRo.Engines
             var task = this.lastProcessTask;
             if (task != null)
                 this.AddTask(task);
-            string strErr = "Engine Internal Error, restart of process last task.";
-            LocalLogger.Log(strErr);
+            LocalLogger.Log("Engine Internal Error, restart of process last task.");
             LocalLogger.Log(exception);
         }
 

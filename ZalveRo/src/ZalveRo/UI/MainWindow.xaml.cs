@@ -1,16 +1,11 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 
 using MahApps.Metro.Controls;
-using System.Windows.Threading;
-using ZalveRo.Engines;
 using ZalveRo.UI.Controls;
 using System.Diagnostics;
-using NLog;
 using ___codefort;
 
 
@@ -28,7 +23,7 @@ namespace ZalveRo.UI
             firstActivation = true;
             this.InitializeComponent();
             navigator = new ViewNavigator(rootGrid, topBar);
-            navigator.adj();            
+            navigator.ShowHome();            
             MainWindow.TheMainWindow = this;
             if (anyKeyHandler == null)
                 anyKeyHandler = new KeyEventHandler(AnyKeyDown);
@@ -43,7 +38,7 @@ namespace ZalveRo.UI
         {
             try
             {
-                PlayGameCtrl.Instance.Board2.abn(e.Key);
+                PlayGameCtrl.Instance.Board2.HandleKey(e.Key);
             }
             catch { }
         }
@@ -53,7 +48,7 @@ namespace ZalveRo.UI
             if (firstActivation) 
             {
                 firstActivation = false;
-                App.mq();
+                App.StartGameManagerAndNode();
 
                 Title = My.Resources.Application.ProductName;
                 if (AppInfo.si < 20170101)
@@ -84,7 +79,7 @@ namespace ZalveRo.UI
 
         private void HomeButton_Click(object sender, RoutedEventArgs e)
         {
-            navigator.adj();
+            navigator.ShowHome();
         }
         
         private void AboutButton_Click(object sender, RoutedEventArgs e)
@@ -101,9 +96,9 @@ namespace ZalveRo.UI
         {
             try
             {
-                if ((object)PlayGameCtrl.Instance!=null && PlayGameCtrl.Instance.IsBusy)
+                if (PlayGameCtrl.Instance!=null && PlayGameCtrl.Instance.IsBusy)
                 {
-                    PlayGameCtrl.Instance.Board2.abn(e.Key);
+                    PlayGameCtrl.Instance.Board2.HandleKey(e.Key);
                 }
             }
             catch { }

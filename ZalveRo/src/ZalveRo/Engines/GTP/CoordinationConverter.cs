@@ -1,4 +1,4 @@
-using System;
+using ZalveRo.Common;
 using ZalveRo.Core.Board;
 
 namespace ZalveRo.Engines.GTP
@@ -7,7 +7,7 @@ namespace ZalveRo.Engines.GTP
     {
         internal static string ToGTPPosition(Position position)
         {
-            return ToGTPPosition((int)position.X, (int)position.Y);
+            return ToGTPPosition(position.X, position.Y);
         }
 
         /// <summary>
@@ -36,11 +36,11 @@ namespace ZalveRo.Engines.GTP
             gtpCoord = gtpCoord.Trim().ToUpper();
             if (gtpCoord == "PASS")
             {
-                return new Position(-1, -1);
+                return new Position(Constants.POINT_VALUE_PASS, Constants.POINT_VALUE_PASS);
             }
             if (gtpCoord == "RESIGN")
             {
-                return new Position(-2, -2);
+                return new Position(Constants.POINT_VALUE_RESIGN, Constants.POINT_VALUE_RESIGN);
             }
 
             var x = X_TEXT.IndexOf(gtpCoord[0]);
