@@ -44,7 +44,7 @@ namespace Dalrarel.renbeRo.Core
                 recvBufMB = config.ReciveBufferMBytes;
                 sendBufMB = config.SendBufferMBytes;
                 config.StartCount++;
-                Dalrarel.renbeRo.Core.Tasks.Task.DownloadFolder = config.DownloadFolder;
+                Task.DownloadFolder = config.DownloadFolder;
                 enableUPNP = config.EnableUPNP;
             }
 

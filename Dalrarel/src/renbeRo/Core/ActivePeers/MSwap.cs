@@ -32,7 +32,7 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
         public MSwap()
         {
             this.ID = MessageID.PI_PEER_SWAP;
-            this.Channel = renbeRo.Core.Channel.ActivePeerManager;
+            this.Channel = Channel.ActivePeerManager;
         }
     }
 }

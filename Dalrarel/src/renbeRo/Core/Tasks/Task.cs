@@ -307,7 +307,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
             }
             catch (Exception ex)
             {
-                Dalrarel.renbeRo.Tools.RenbeRoLog.Log(Dalrarel.renbeRo.Tools.Module.TransferTasks, LogType.Error, ex);
+                RenbeRoLog.Log(Module.TransferTasks, LogType.Error, ex);
                 return -2;
             }
         }

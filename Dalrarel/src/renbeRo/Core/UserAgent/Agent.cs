@@ -8,7 +8,7 @@ namespace Dalrarel.renbeRo.Core.UserAgent
         {
         }
 
-        protected override void ProcessMessage(Dalrarel.renbeRo.Core.Messages.Message message)
+        protected override void ProcessMessage(Message message)
         {
         }
     }
