@@ -2,9 +2,6 @@ using System;
 using System.Windows.Forms;
 using Dalrarel.renbeRo.UI;
 using Dalrarel.renbeRo.Core;
-using Dalrarel.renbeRo.Core.SharePublish;
-using Dalrarel.renbeRo.Core.Tasks;
-using Dalrarel.renbeRo.Core.ActivePeers;
 using Dalrarel.renbeRo.Tools;
 using System.Threading;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ICSharpCode.SharpZipLib.Zip;
 using Dalrarel.Tools;
-using Dalrarel.Tools.NetUtility;
 using Dalrarel.renbeRo.Core.ActivePeers;
 using Dalrarel.renbeRo.Core.Messages;
 using Dalrarel.renbeRo.Core.Connections;

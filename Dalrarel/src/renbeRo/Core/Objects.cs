@@ -1,19 +1,9 @@
 using System;
-using System.Collections.Generic;
-using System.Security.Cryptography;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
-using ICSharpCode.SharpZipLib.Zip.Compression;
-using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 using Dalrarel.Tools;
-using Dalrarel.Tools.NetUtility;
 using Dalrarel.renbeRo.Core.Messages;
-using Dalrarel.renbeRo.Core.ActivePeers;
-using Dalrarel.renbeRo.Core.Connections;
-using Dalrarel.renbeRo.Core.SystemMessages;
-using Dalrarel.renbeRo.Core.Tasks;
-using Dalrarel.renbeRo.Tools;
 
 namespace Dalrarel.renbeRo.Core
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Dalrarel.Tools;
 using System.IO;
 using System.Threading;

@@ -1,6 +1,3 @@
-using System.Management;
-
-
 namespace Dalrarel.renbeRo.Tools
 {
     class Tool

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using Dalrarel.Tools;
-using Dalrarel.renbeRo.Tools;
 using Dalrarel.renbeRo.Core.SystemMessages;
-using Dalrarel.renbeRo.Core.Messages;
 using Dalrarel.renbeRo.Core.Connections;
 
 namespace Dalrarel.renbeRo.Core.ActivePeers

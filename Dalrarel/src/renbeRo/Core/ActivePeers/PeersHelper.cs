@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Dalrarel.Tools;
-using Dalrarel.renbeRo.Core.SystemMessages;
 
 namespace Dalrarel.renbeRo.Core.ActivePeers
 {

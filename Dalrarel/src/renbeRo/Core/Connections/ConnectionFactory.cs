@@ -1,7 +1,3 @@
-using System.Net.Sockets;
-using Dalrarel.Tools;
-using Dalrarel.renbeRo.Tools;
-
 namespace Dalrarel.renbeRo.Core.Connections
 {
     class ConnectionFactory

@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using Dalrarel.Tools.MagicUDP;
-using Dalrarel.renbeRo.Core.SystemMessages;
 
 namespace Dalrarel.renbeRo.Core.Connections
 {

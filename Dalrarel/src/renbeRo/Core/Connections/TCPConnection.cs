@@ -1,9 +1,3 @@
-using System.Net.Sockets;
-using Dalrarel.renbeRo.Core;
-using Dalrarel.renbeRo.Core.SystemMessages;
-using Dalrarel.Tools;
-using Dalrarel.renbeRo.Tools;
-
 namespace Dalrarel.renbeRo.Core.Connections
 {
     class TCPConnection : Connection

@@ -1,5 +1,4 @@
 using System;
-using Dalrarel.Tools;
 using Dalrarel.renbeRo.Core.Messages;
 
 namespace Dalrarel.renbeRo.Core.SharePublish

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Dalrarel.Tools;
 using Dalrarel.renbeRo.Tools;
 
 namespace Dalrarel.renbeRo.Core.SharePublish

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Dalrarel.Tools;
-using Dalrarel.Tools.NetUtility;
 using Dalrarel.renbeRo.Tools;
 
 namespace Dalrarel.renbeRo.Core.SharePublish

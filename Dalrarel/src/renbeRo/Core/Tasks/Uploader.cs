@@ -1,10 +1,8 @@
-using Dalrarel.renbeRo.Core.Messages;
 using Dalrarel.renbeRo.Core.SharePublish;
 using Dalrarel.renbeRo.Tools;
 using Dalrarel.Tools;
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace Dalrarel.renbeRo.Core.Tasks
 {
