@@ -26,9 +26,9 @@ namespace Dalrarel.renbeRo.Core
         private volatile bool running = true;
         private Thread thread;
 
-        internal MessageProcessor(RenbeRoGate xg, Channel channel)
+        internal MessageProcessor(RenbeRoGate gate, Channel channel)
         {
-            renbeRoGate = xg;
+            renbeRoGate = gate;
             ChannelID = channel;
             thread = new Thread(Run);
             thread.IsBackground = true;

@@ -53,8 +53,8 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
 
         private int maxMemoryUsage;
 
-        internal ActivePeerService(RenbeRoGate xg)
-            : base(xg, Channel.ActivePeerManager)
+        internal ActivePeerService(RenbeRoGate gate)
+            : base(gate, Channel.ActivePeerManager)
         {
             this.logModule = Tools.Module.ActivePeer;
 

@@ -16,8 +16,8 @@ namespace Dalrarel.renbeRo.Core.SharePublish
 
     private ShareManager shareManager;
 
-    internal SharePublisher(string shareFolder, string downloadFolder, RenbeRoGate xg)
-      : base(xg, Channel.SharePublisher)
+    internal SharePublisher(string shareFolder, string downloadFolder, RenbeRoGate gate)
+      : base(gate, Channel.SharePublisher)
     {
       logModule = Module.SharePublish;
       DownloadFolder = downloadFolder;

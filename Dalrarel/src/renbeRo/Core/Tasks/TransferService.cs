@@ -18,7 +18,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
         Dictionary<string, Task> tasks = new Dictionary<string, Task>();
         List<ITaskObserver> observers = new List<ITaskObserver>();
 
-        internal TransferService(RenbeRoGate xg, int recvBufferMBytes, int sendBufferMBytes) : base(xg, Channel.DataTransfer)
+        internal TransferService(RenbeRoGate gate, int recvBufferMBytes, int sendBufferMBytes) : base(gate, Channel.DataTransfer)
         {
             logModule = Module.TransferTasks;
             ReceiveBufferMB = recvBufferMBytes;

@@ -4,7 +4,7 @@ namespace Dalrarel.renbeRo.Core.UserAgent
 {
     class Agent : MessageProcessor
     {
-        internal Agent(RenbeRoGate xg) : base(xg, Channel.UserAgent)
+        internal Agent(RenbeRoGate gate) : base(gate, Channel.UserAgent)
         {
         }
 
