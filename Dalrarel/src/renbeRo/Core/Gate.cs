@@ -175,8 +175,8 @@ namespace Dalrarel.renbeRo.Core
         init.UDPPort = myInfo.ServicePort;
         init.TCPPort = myInfo.ExtServicePort;
         init.ApplicationVersion = GT.AssemblyVersion.ToString();
-        init.ProtocolVersion = 10;
-        init.CompatiblePV = 10;
+        init.ProtocolVersion = Constants.PROTOCOL_VERSION;
+        init.CompatiblePV = Constants.COMPATIBLE_PROTOCOL_VERSIOIN;
         //先发送协议版本消息，验证全才继续后面的处理
         apService.SendMessageOut(connection, init);
 
@@ -264,12 +264,12 @@ namespace Dalrarel.renbeRo.Core
 
     private bool CheckProtocolVersion(int version, int compatibles)
     {
-      if (version == 10)
+      if (version == Constants.PROTOCOL_VERSION)
       {
         return true;
       }
-      int[] vPairs = new int[] { version, 10,
-        10,compatibles};
+      int[] vPairs = new int[] { version, Constants.COMPATIBLE_PROTOCOL_VERSIOIN,
+        Constants.PROTOCOL_VERSION,compatibles};
       for (int i = 0; i < 2; ++i)
       {
         int low = vPairs[i * 2];

@@ -88,12 +88,12 @@ namespace Dalrarel.renbeRo.Core.SharePublish
         return false;
       }
       string ext = Path.GetExtension(sourceShareFile);
-      if (ext != null && ext.ToUpper() == ".IXTEMP")
+      if (ext != null && ext.ToUpper() == Constants.TEMP_FILE_EXTENSION)
       {
         return false;
       }
       FileInfo fi = new FileInfo(sourceShareFile);
-      if (!fi.Exists || fi.Length > 20 * 1024 * 1024)
+      if (!fi.Exists || fi.Length > Constants.MAX_SHARE_FILE_SIZE)
       {
         //当前支持最大20M文件
         return false;

@@ -117,7 +117,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
         {
             // For example, "a.txt" gives "a.txt.IXTEMP" in DownloadFolder. Only the name part of
             // FileName is used.
-            TempDownloadFile = Path.Combine(DownloadFolder, Path.GetFileName(FileName) + ".IXTEMP");
+            TempDownloadFile = Path.Combine(DownloadFolder, Path.GetFileName(FileName) + Constants.TEMP_FILE_EXTENSION);
         }
 
 
@@ -317,7 +317,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
             // GetFileName keeps any path separators inside the hash from placing the task file
             // outside taskFileFolder.
             string taskFilename = Path.GetFileName(fileHash);
-            taskFilename = Path.Combine(taskFileFolder, taskFilename) + ".task";
+            taskFilename = Path.Combine(taskFileFolder, taskFilename) + Constants.TASK_INFO_FILE_EXT;
 
             return taskFilename;
         }

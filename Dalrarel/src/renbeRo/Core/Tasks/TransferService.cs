@@ -22,7 +22,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
         {
             logModule = Module.TransferTasks;
             ReceiveBufferMB = recvBufferMBytes;
-            taskFileFolder = GT.SpecialFolderFile(Environment.SpecialFolder.ApplicationData, "DralarenShare");
+            taskFileFolder = GT.SpecialFolderFile(Environment.SpecialFolder.ApplicationData, Constants.APPLICATION_FOLDER);
             uploader = new Uploader(this, sendBufferMBytes);
             LoadTasks();
             TheTransferService = this;
