@@ -17,7 +17,7 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
             List<PeerInfo> pis = new List<PeerInfo>();
             foreach (Peer p in peerInfos)
             {
-                pis.Add((PeerInfo)p);
+                pis.Add(p);
             }
 
             return CreateSwapMessage(pis);

@@ -35,11 +35,11 @@ namespace Dalrarel.renbeRo.Core.SharePublish
 
     internal void AddType(PublishType type)
     {
-      Publish.Type = (PublishType)((short)Publish.Type | (short)type);
+      Publish.Type = Publish.Type | type;
     }
     internal bool IncludeType(PublishType type)
     {
-      return ((short)Publish.Type & (short)type) == (short)type;
+      return (Publish.Type & type) == type;
     }
 
     internal string PublishID { get; private set; }

@@ -212,17 +212,17 @@ namespace Dalrarel.renbeRo.Core.SharePublish
       {
         foreach (ShareEntity se in myShared)
         {
-          if (((short)sMsg.Point & (short)SearchPoint.FileName) == (short)SearchPoint.FileName
+          if ((sMsg.Point & SearchPoint.FileName) == SearchPoint.FileName
           && scanner.IsMatch(se.EntityInfo.Name))
           {
             shared.Add(se);
           }
-          else if (((short)sMsg.Point & (short)SearchPoint.StreamKeywords) == (short)SearchPoint.StreamKeywords
+          else if ((sMsg.Point & SearchPoint.StreamKeywords) == SearchPoint.StreamKeywords
           && scanner.IsMatch(se.Keywords))
           {
             shared.Add(se);
           }
-          else if (((short)sMsg.Point & (short)SearchPoint.StreamComment) == (short)SearchPoint.StreamComment
+          else if ((sMsg.Point & SearchPoint.StreamComment) == SearchPoint.StreamComment
           && scanner.IsMatch(se.Comments))
           {
             shared.Add(se);
