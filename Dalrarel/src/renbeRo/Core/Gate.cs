@@ -139,8 +139,7 @@ namespace Dalrarel.renbeRo.Core
       switch (connectionType)
       {
         case ConnectionType.MagicUdpConnection:
-          string str = string.Format("准备连接 {0}", ipHost);
-          RenbeRoLog.Log(Module.Communication, LogType.Hint, str);
+          RenbeRoLog.Log(Module.Communication, LogType.Hint, string.Format("准备连接 {0}", ipHost));
           break;
         case ConnectionType.TCPConnection:
         case (ConnectionType.MagicUdpConnection | ConnectionType.TCPConnection):
@@ -236,8 +235,7 @@ namespace Dalrarel.renbeRo.Core
           connection.Peer.InitializePeerID(init.PeerID);
           connection.Peer.UDPPort = init.UDPPort;
           connection.Peer.TCPPort = init.TCPPort;
-          string msg = string.Format("已经建立与{0}的连接", init.PeerID);
-          RenbeRoLog.Log(Module.System, LogType.Hint, msg);
+          RenbeRoLog.Log(Module.System, LogType.Hint, string.Format("已经建立与{0}的连接", init.PeerID));
           switch (connection.Purpose)
           {
             case ConnectPurpose.Task:

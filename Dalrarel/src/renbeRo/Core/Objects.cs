@@ -89,8 +89,7 @@ namespace Dalrarel.renbeRo.Core
       memoryBuffer.Position = 0;
       memoryBuffer.Write(bytes, 0, bytes.Length);
       memoryBuffer.Position = 0;
-      Message message = (Message)bFormatter.Deserialize(memoryBuffer);
-      return message;
+      return (Message)bFormatter.Deserialize(memoryBuffer);
     }
   }
 

@@ -32,8 +32,7 @@ namespace Dalrarel.renbeRo.Core
             {
                 //每秒检查一次
                 Thread.Sleep(1000);
-                int curTickSecond = GT.TickCountInSecond;
-                CheckPeers(curTickSecond);
+                CheckPeers(GT.TickCountInSecond);
             }
         }
 

@@ -134,8 +134,7 @@ namespace Dalrarel.renbeRo.Core
         /// <returns></returns>
         private string GetFolder(string key)
         {
-            string folder = config.GetString(key);
-            return folder;
+            return config.GetString(key);
         }
 
         /// <summary>

@@ -13,8 +13,7 @@ namespace Dalrarel.renbeRo.Tools
     {
         private static string GetNewVersionAppFolder()
         {
-            string folder = GT.SpecialFolderFile(Environment.SpecialFolder.CommonApplicationData, @"DrareFen\LatestVersion", string.Empty);
-            return folder;
+            return GT.SpecialFolderFile(Environment.SpecialFolder.CommonApplicationData, @"DrareFen\LatestVersion", string.Empty);
         }
 
         internal static bool StartNewVersion()

@@ -202,8 +202,7 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
                 {   //New peer information!!
                     isNewPeer = true;
                     pi.ActiveTime = GT.TickCountInSecond;
-                    string log = string.Format("添加新在线用户:{0}", pi.PeerID);
-                    this.Log(log);
+                    this.Log(string.Format("添加新在线用户:{0}", pi.PeerID));
                 }
 
                 activePeers.Add(pi.PeerID,pi);

@@ -33,7 +33,7 @@ namespace Dalrarel.renbeRo.Core.Connections
                 try
                 {
                     MagicUdpConnection con = new MagicUdpConnection(this, message.FromPoint.Address.ToString(), message.FromPoint.Port);
-                    ixaregate.DirectReceive(con, message.GetLoad());
+                    ixaregate.DirectReceive(con, load);
                 }
                 catch { }
             });

@@ -115,7 +115,7 @@ namespace Dalrarel.renbeRo.Core.SharePublish
       ShareEntity shareEntity = new ShareEntity(shareFile);
 
       //计算HASH
-      StreamSHA ssha = new StreamSHA(shareEntity, true, this);
+      new StreamSHA(shareEntity, true, this);
       return true;
     }
 
@@ -246,7 +246,7 @@ namespace Dalrarel.renbeRo.Core.SharePublish
         return null;
       }
       MPeer mPeer = ActivePeers.ActivePeerService.TheActivePeerService.MyPeerInfo;
-      MPublish pMsg = new MPublish()
+      return new MPublish()
       {
         Type = pType,
         Name = shareEntity.EntityInfo.Name,
@@ -263,12 +263,11 @@ namespace Dalrarel.renbeRo.Core.SharePublish
         PeerUDP = mPeer.ServicePort,
         PeerTCP = mPeer.ExtServicePort
       };
-      return pMsg;
     }
     private MPublish CreatePublishMessage(PublishType pType, Tasks.Task task)
     {
       MPeer mPeer = ActivePeers.ActivePeerService.TheActivePeerService.MyPeerInfo;
-      MPublish pMsg = new MPublish()
+      return new MPublish()
       {
         Type = pType,
         Name = task.FileName,
@@ -285,7 +284,6 @@ namespace Dalrarel.renbeRo.Core.SharePublish
         PeerUDP = mPeer.ServicePort,
         PeerTCP = mPeer.ExtServicePort
       };
-      return pMsg;
     }
 
     internal ShareEntity FindShareByHash(string fileHash)

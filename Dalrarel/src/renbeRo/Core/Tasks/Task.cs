@@ -316,10 +316,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
         {
             // GetFileName keeps any path separators inside the hash from placing the task file
             // outside taskFileFolder.
-            string taskFilename = Path.GetFileName(fileHash);
-            taskFilename = Path.Combine(taskFileFolder, taskFilename) + Constants.TASK_INFO_FILE_EXT;
-
-            return taskFilename;
+            return Path.Combine(taskFileFolder, Path.GetFileName(fileHash)) + Constants.TASK_INFO_FILE_EXT;
         }
 
         private bool AddPartner(Peer peer)
@@ -376,8 +373,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
             // forwarded any further.
             if (pm.Hops > 0)
             {
-                MPartner mpr = CreatePartnerMessage(0);
-                transferService.SendMessageOut(pm.Connection, mpr);
+                transferService.SendMessageOut(pm.Connection, CreatePartnerMessage(0));
             }
         }
 

@@ -139,8 +139,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
 
         internal Connection ConnectTo(ConnectionType cType, string host, int port)
         {
-            Connection conn = renbeRoGate.ConnectTo(cType, host, port);
-            return conn;
+            return renbeRoGate.ConnectTo(cType, host, port);
         }
 
         internal void TaskConnectionEstablished(Connection connection)

@@ -178,8 +178,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
         /// </summary>
         internal MSnippet GetSnippet(MRequestSnippet rsm, int tickSecond)
         {
-            Piece piece;
-            piece = FindHotPiece(rsm.PieceHash);
+            Piece piece = FindHotPiece(rsm.PieceHash);
             if (piece == null)
             {
                 UploadPieceInfo info = FindUploadablePieceInfo(rsm.PieceHash);
