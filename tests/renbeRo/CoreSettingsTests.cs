@@ -52,7 +52,7 @@ namespace Tests.renbeRo
             using (ActivePeerService peers = Processors.PeerService())
             {
                 peers.UpdateMyPeerInformation("new name", "新名字", 7100, 7101);
-                MSwap swap = PeersHelper.CreateSwqpMessage();
+                MSwap swap = PeersHelper.CreateSwapMessage();
                 Assert.Equal(new object[] { "new name", "新名字", 7100, 7101 }, new object[] { swap.PeerName, swap.CustomName, swap.UDPPort, swap.TCPPort });
             }
         }

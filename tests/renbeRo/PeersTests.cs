@@ -150,7 +150,7 @@ namespace Tests.renbeRo
                         new object[] { back[i].PeerID, back[i].PeerName, back[i].CustomName, back[i].IP, back[i].UDPPort, back[i].TCPPort });
                 }
                 Assert.Empty(PeersHelper.DecodePeerInfo(swap.PeersInformation.Replace("V1?", "V7?")));
-                Assert.Empty(PeersHelper.DecodePeerInfo(PeersHelper.CreateSwqpMessage().PeersInformation));
+                Assert.Empty(PeersHelper.DecodePeerInfo(PeersHelper.CreateSwapMessage().PeersInformation));
             }
         }
     }

@@ -14,7 +14,7 @@ namespace Tests.renbeRo
         {
             using (ActivePeerService service = Processors.PeerService())
             {
-                MSwap swap = PeersHelper.CreateSwqpMessage();
+                MSwap swap = PeersHelper.CreateSwapMessage();
                 swap.PeerID = "LOGGED";
                 swap.Connection = new FakeConnection("10.77.0.1", 6200);
                 Processors.Process(service, swap);

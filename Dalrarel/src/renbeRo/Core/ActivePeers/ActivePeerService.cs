@@ -482,7 +482,7 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
             {
                 string ip = localIPs[0];
                 localIPs.RemoveAt(0);
-                DirectSend(ip, Constants.DEFAULT_UDP_PORT, PeersHelper.CreateSwqpMessage());
+                DirectSend(ip, Constants.DEFAULT_UDP_PORT, PeersHelper.CreateSwapMessage());
             }
         }
     }

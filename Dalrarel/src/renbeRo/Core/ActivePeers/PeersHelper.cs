@@ -7,7 +7,7 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
     class PeersHelper
     {
         const byte DEFAULT_HOPS = 5;
-        internal static MSwap CreateSwqpMessage()
+        internal static MSwap CreateSwapMessage()
         {
             return CreateSwapMessage(new List<PeerInfo>());
         }

@@ -33,7 +33,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
 
         List<Partner> partners = new List<Partner>();
         
-        int nextOnlineFindPartersTime;
+        int nextOnlineFindPartnersTime;
 
         int nextOfflineFindPartnerTime;
 
@@ -355,7 +355,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
             if (string.IsNullOrEmpty(pm.Connection.Peer.PeerID))
             {
                 pm.Connection.Peer.PeerID = pm.PeerID;
-                OnParterConnect(pm.Connection);
+                OnPartnerConnect(pm.Connection);
             }
 
             CheckPieceStatus(pm.Connection);
@@ -491,9 +491,9 @@ namespace Dalrarel.renbeRo.Core.Tasks
 
             MPartner mpr = null;
             //在线寻求发现
-            if (nextOnlineFindPartersTime < timeInSecond)
+            if (nextOnlineFindPartnersTime < timeInSecond)
             {
-                nextOnlineFindPartersTime = timeInSecond + GT.StepCase(count, 10 * 60, 2, 30, 5, 60, 10, 3 * 60, 20, 5 * 60);
+                nextOnlineFindPartnersTime = timeInSecond + GT.StepCase(count, 10 * 60, 2, 30, 5, 60, 10, 3 * 60, 20, 5 * 60);
 
                 mpr = CreatePartnerMessage(5);
                 List<Peer> connections = transferService.GetConnectedPeers();
@@ -524,13 +524,13 @@ namespace Dalrarel.renbeRo.Core.Tasks
 
         private MPartner CreatePartnerMessage(byte hops)
         {
-            List<Peer> parters = new List<Peer>();
+            List<Peer> partnerPeers = new List<Peer>();
             lock (partners)
             {
-                foreach (Partner p in partners) parters.Add(p.Peer);
+                foreach (Partner p in partners) partnerPeers.Add(p.Peer);
             }
 
-            MPartner mpr = new MPartner(this.FileHash, PeersHelper.CreateSwapMessage(parters));
+            MPartner mpr = new MPartner(this.FileHash, PeersHelper.CreateSwapMessage(partnerPeers));
             mpr.Hops = hops;
             return mpr;
         }
@@ -585,7 +585,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
             }
         }
 
-        internal void OnParterConnect(Connection conn)
+        internal void OnPartnerConnect(Connection conn)
         {
             AddPartner(conn.Peer);
 

@@ -55,7 +55,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
                             if (se != null)
                             {
                                 SendMessageOut(pnm.Connection,
-                                    new MPartner(pnm.FileHash, PeersHelper.CreateSwqpMessage()) { Hops = 0 });
+                                    new MPartner(pnm.FileHash, PeersHelper.CreateSwapMessage()) { Hops = 0 });
                             }
                         }
                     }
@@ -147,7 +147,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
             Task task = FindTask((string)connection.Tag);
             if (task != null)
             {
-                task.OnParterConnect(connection);
+                task.OnPartnerConnect(connection);
             }
         }
 
