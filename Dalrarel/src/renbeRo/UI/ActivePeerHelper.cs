@@ -10,9 +10,9 @@ namespace Dalrarel.renbeRo.UI
         DataGridView peerView;
         bool activePeersChanged;
 
-        internal ActivePeerHelper(DataGridView peerV)
+        internal ActivePeerHelper(DataGridView peerGrid)
         {
-            peerView = peerV;
+            peerView = peerGrid;
             ActivePeerService.TheActivePeerService.HookObserver(this);
         }
 

@@ -132,9 +132,9 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
                     }
                     this.AddPeerInfo(swapMsg.PeerID, swapMsg.PeerName, swapMsg.CustomName, swapMsg.Connection.RemoteIP,
                         localIP, udp, swapMsg.TCPPort);
-                    foreach (PeerInfo pvi in PeersHelper.DecodePeerInfo(swapMsg.PeersInformation))
+                    foreach (PeerInfo peerInfo in PeersHelper.DecodePeerInfo(swapMsg.PeersInformation))
                     {
-                        this.AddPeerInfo(pvi);
+                        this.AddPeerInfo(peerInfo);
                     }
 
                     if (swapMsg.Hops > 0)

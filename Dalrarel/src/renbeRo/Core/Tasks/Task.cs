@@ -615,12 +615,12 @@ namespace Dalrarel.renbeRo.Core.Tasks
             Piece p = FindPieceByID(targetPieceID);
             if (p == null)
             {
-                    int count = GetPieceLength(pt.PieceID);
+                    int pieceLength = GetPieceLength(pt.PieceID);
                     // Buffer space for the whole piece must be granted first; otherwise the piece
                     // stays Empty and is retried on a later status report.
-                    if (transferService.RequireMoreBuffer(this, count))
+                    if (transferService.RequireMoreBuffer(this, pieceLength))
                     {
-                        p = new Piece(TaskID, pt.PieceHash, pt.PieceID, count);
+                        p = new Piece(TaskID, pt.PieceHash, pt.PieceID, pieceLength);
                         lock (downPieces)
                         {
                             downPieces.Add(pt.PieceID, p);
@@ -827,15 +827,15 @@ namespace Dalrarel.renbeRo.Core.Tasks
 
         internal int GetActiveBufferSize()
         {
-            int count = 0;
+            int size = 0;
 
             lock (downPieces)
             {
                 foreach (Piece p in this.downPieces.Values)
-                    count += p.Length;
+                    size += p.Length;
             }
 
-            return count;
+            return size;
         }
 
         internal string FileName

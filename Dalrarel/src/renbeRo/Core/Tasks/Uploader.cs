@@ -134,8 +134,8 @@ namespace Dalrarel.renbeRo.Core.Tasks
             {
                 return;
             }
-            int freedSize = CleanFreeablePieces(60);
-            if (freedSize + piece.Length < bufferSize)
+            int usedSize = CleanFreeablePieces(60);
+            if (usedSize + piece.Length < bufferSize)
             {
                 hotPieces.Add(piece.PieceHash, piece);
             }
@@ -143,7 +143,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
 
         private int CleanFreeablePieces(int idleSeconds)
         {
-            int sizeToFree = 0;
+            int usedSize = 0;
             lock (hotPieces)
             {
                 List<Piece> freeableList = new List<Piece>();
@@ -161,7 +161,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
                     }
                     else
                     {
-                        sizeToFree += piece.Length;
+                        usedSize += piece.Length;
                     }
                 }
                 foreach (Piece piece in freeableList)
@@ -170,7 +170,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
                 }
                 GC.Collect();
             }
-            return sizeToFree;
+            return usedSize;
         }
 
         /// <summary>
@@ -185,11 +185,11 @@ namespace Dalrarel.renbeRo.Core.Tasks
                 if (info != null)
                 {
                     bool canContainPiece = false;
-                    int sizeToFree = UsedBufferSize;
-                    if (sizeToFree + info.Length > bufferSize)
+                    int usedSize = UsedBufferSize;
+                    if (usedSize + info.Length > bufferSize)
                     {
-                        sizeToFree = CleanFreeablePieces(30);
-                        canContainPiece = sizeToFree + info.Length < bufferSize;
+                        usedSize = CleanFreeablePieces(30);
+                        canContainPiece = usedSize + info.Length < bufferSize;
                     }
                     else
                     {
