@@ -18,7 +18,7 @@ namespace Dalrarel.renbeRo.Tools
                 if (read == 0)
                     break;
 
-                pieceHashs.Add(ComputerPieceHash(hashPiece, buffer, 0, read));
+                pieceHashs.Add(ComputePieceHash(hashPiece, buffer, 0, read));
                 hashRoot.TransformBlock(buffer, 0, read, null, 0);
             }
             hashRoot.TransformFinalBlock(buffer, 0, 0);
@@ -27,15 +27,15 @@ namespace Dalrarel.renbeRo.Tools
 
         internal static string ComputePieceHash(byte[] piece)
         {
-            return ComputerPieceHash(new SHA256Managed(), piece, 0, piece.Length);
+            return ComputePieceHash(new SHA256Managed(), piece, 0, piece.Length);
         }
 
         internal static string ComputePieceHash(byte[] piece, int start, int len)
         {
-            return ComputerPieceHash(new SHA256Managed(), piece, start, len);
+            return ComputePieceHash(new SHA256Managed(), piece, start, len);
         }
 
-        private static string ComputerPieceHash(SHA256Managed sha256, byte[] piece, int start, int len)
+        private static string ComputePieceHash(SHA256Managed sha256, byte[] piece, int start, int len)
         {
             if (piece == null || piece.Length == 0)
                 return null;
