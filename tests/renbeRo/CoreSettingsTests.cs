@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests.renbeRo
 {
     /// <summary>
-    /// R9: what MainForm's apply button hands on while renbeRo runs (Xare.ApplyNewPorts, UpdateBuffer,
+    /// What MainForm's apply button hands on while renbeRo runs (Xare.ApplyNewPorts, UpdateBuffer,
     /// UpdateMyPeerInformation), on loopback only.
     /// </summary>
     [Collection("renbeRoConfig")]
