@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests.renbeRo
 {
     /// <summary>
-    /// R9: what MainForm's apply button hands on while renbeRo runs (Xare.ApplyNewPorts, UpdateBuffer,
+    /// What MainForm's apply button hands on while renbeRo runs (Xare.ApplyNewPorts, UpdateBuffer,
     /// UpdateMyPeerInformation), on loopback only.
     /// </summary>
     [Collection("renbeRoConfig")]
@@ -52,7 +52,7 @@ namespace Tests.renbeRo
             using (ActivePeerService peers = Processors.PeerService())
             {
                 peers.UpdateMyPeerInformation("new name", "新名字", 7100, 7101);
-                MSwap swap = PeersHelper.CreateSwqpMessage();
+                MSwap swap = PeersHelper.CreateSwapMessage();
                 Assert.Equal(new object[] { "new name", "新名字", 7100, 7101 }, new object[] { swap.PeerName, swap.CustomName, swap.UDPPort, swap.TCPPort });
             }
         }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ICSharpCode.SharpZipLib.Zip;
 using Dalrarel.Tools;
-using Dalrarel.Tools.NetUtility;
 using Dalrarel.renbeRo.Core.ActivePeers;
 using Dalrarel.renbeRo.Core.Messages;
 using Dalrarel.renbeRo.Core.Connections;
@@ -141,8 +139,7 @@ namespace Dalrarel.renbeRo.Core
       switch (connectionType)
       {
         case ConnectionType.MagicUdpConnection:
-          string str = string.Format("准备连接 {0}", ipHost);
-          RenbeRoLog.Log(Module.Communication, LogType.Hint, str);
+          RenbeRoLog.Log(Module.Communication, LogType.Hint, string.Format("准备连接 {0}", ipHost));
           break;
         case ConnectionType.TCPConnection:
         case (ConnectionType.MagicUdpConnection | ConnectionType.TCPConnection):
@@ -177,8 +174,8 @@ namespace Dalrarel.renbeRo.Core
         init.UDPPort = myInfo.ServicePort;
         init.TCPPort = myInfo.ExtServicePort;
         init.ApplicationVersion = GT.AssemblyVersion.ToString();
-        init.ProtocolVersion = 10;
-        init.CompatiblePV = 10;
+        init.ProtocolVersion = Constants.PROTOCOL_VERSION;
+        init.CompatiblePV = Constants.COMPATIBLE_PROTOCOL_VERSIOIN;
         //先发送协议版本消息，验证全才继续后面的处理
         apService.SendMessageOut(connection, init);
 
@@ -238,8 +235,7 @@ namespace Dalrarel.renbeRo.Core
           connection.Peer.InitializePeerID(init.PeerID);
           connection.Peer.UDPPort = init.UDPPort;
           connection.Peer.TCPPort = init.TCPPort;
-          string msg = string.Format("已经建立与{0}的连接", init.PeerID);
-          RenbeRoLog.Log(Module.System, LogType.Hint, msg);
+          RenbeRoLog.Log(Module.System, LogType.Hint, string.Format("已经建立与{0}的连接", init.PeerID));
           switch (connection.Purpose)
           {
             case ConnectPurpose.Task:
@@ -266,12 +262,12 @@ namespace Dalrarel.renbeRo.Core
 
     private bool CheckProtocolVersion(int version, int compatibles)
     {
-      if (version == 10)
+      if (version == Constants.PROTOCOL_VERSION)
       {
         return true;
       }
-      int[] vPairs = new int[] { version, 10,
-        10,compatibles};
+      int[] vPairs = new int[] { version, Constants.COMPATIBLE_PROTOCOL_VERSIOIN,
+        Constants.PROTOCOL_VERSION,compatibles};
       for (int i = 0; i < 2; ++i)
       {
         int low = vPairs[i * 2];

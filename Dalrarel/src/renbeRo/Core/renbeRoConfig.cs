@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using System.IO;
 using Dalrarel.Tools;
 using Dalrarel.renbeRo.Tools;
@@ -135,8 +134,7 @@ namespace Dalrarel.renbeRo.Core
         /// <returns></returns>
         private string GetFolder(string key)
         {
-            string folder = config.GetString(key);
-            return folder;
+            return config.GetString(key);
         }
 
         /// <summary>

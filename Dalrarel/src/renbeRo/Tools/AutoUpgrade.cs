@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Dalrarel.Tools;
 using System.IO;
 using System.Threading;
@@ -14,8 +13,7 @@ namespace Dalrarel.renbeRo.Tools
     {
         private static string GetNewVersionAppFolder()
         {
-            string folder = GT.SpecialFolderFile(Environment.SpecialFolder.CommonApplicationData, @"DrareFen\LatestVersion", string.Empty);
-            return folder;
+            return GT.SpecialFolderFile(Environment.SpecialFolder.CommonApplicationData, @"DrareFen\LatestVersion", string.Empty);
         }
 
         internal static bool StartNewVersion()

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using Dalrarel.Tools;
-using Dalrarel.renbeRo.Tools;
 using Dalrarel.renbeRo.Core.SystemMessages;
-using Dalrarel.renbeRo.Core.Messages;
 using Dalrarel.renbeRo.Core.Connections;
 
 namespace Dalrarel.renbeRo.Core.ActivePeers
@@ -55,8 +53,8 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
 
         private int maxMemoryUsage;
 
-        internal ActivePeerService(RenbeRoGate xg)
-            : base(xg, Channel.ActivePeerManager)
+        internal ActivePeerService(RenbeRoGate gate)
+            : base(gate, Channel.ActivePeerManager)
         {
             this.logModule = Tools.Module.ActivePeer;
 
@@ -134,9 +132,9 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
                     }
                     this.AddPeerInfo(swapMsg.PeerID, swapMsg.PeerName, swapMsg.CustomName, swapMsg.Connection.RemoteIP,
                         localIP, udp, swapMsg.TCPPort);
-                    foreach (PeerInfo pvi in PeersHelper.DecodePeerInfo(swapMsg.PeersInformation))
+                    foreach (PeerInfo peerInfo in PeersHelper.DecodePeerInfo(swapMsg.PeersInformation))
                     {
-                        this.AddPeerInfo(pvi);
+                        this.AddPeerInfo(peerInfo);
                     }
 
                     if (swapMsg.Hops > 0)
@@ -204,8 +202,7 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
                 {   //New peer information!!
                     isNewPeer = true;
                     pi.ActiveTime = GT.TickCountInSecond;
-                    string log = string.Format("添加新在线用户:{0}", pi.PeerID);
-                    this.Log(log);
+                    this.Log(string.Format("添加新在线用户:{0}", pi.PeerID));
                 }
 
                 activePeers.Add(pi.PeerID,pi);
@@ -485,7 +482,7 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
             {
                 string ip = localIPs[0];
                 localIPs.RemoveAt(0);
-                DirectSend(ip, Constants.DEFAULT_UDP_PORT, PeersHelper.CreateSwqpMessage());
+                DirectSend(ip, Constants.DEFAULT_UDP_PORT, PeersHelper.CreateSwapMessage());
             }
         }
     }

@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
 using Dalrarel.Tools;
-using Dalrarel.renbeRo.Core.SystemMessages;
 
 namespace Dalrarel.renbeRo.Core.ActivePeers
 {
     class PeersHelper
     {
         const byte DEFAULT_HOPS = 5;
-        internal static MSwap CreateSwqpMessage()
+        internal static MSwap CreateSwapMessage()
         {
             return CreateSwapMessage(new List<PeerInfo>());
         }
@@ -18,7 +17,7 @@ namespace Dalrarel.renbeRo.Core.ActivePeers
             List<PeerInfo> pis = new List<PeerInfo>();
             foreach (Peer p in peerInfos)
             {
-                pis.Add((PeerInfo)p);
+                pis.Add(p);
             }
 
             return CreateSwapMessage(pis);

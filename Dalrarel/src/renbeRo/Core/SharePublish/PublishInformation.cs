@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Dalrarel.Tools;
 using Dalrarel.renbeRo.Tools;
 
 namespace Dalrarel.renbeRo.Core.SharePublish
@@ -36,11 +35,11 @@ namespace Dalrarel.renbeRo.Core.SharePublish
 
     internal void AddType(PublishType type)
     {
-      Publish.Type = (PublishType)((short)Publish.Type | (short)type);
+      Publish.Type = Publish.Type | type;
     }
     internal bool IncludeType(PublishType type)
     {
-      return ((short)Publish.Type & (short)type) == (short)type;
+      return (Publish.Type & type) == type;
     }
 
     internal string PublishID { get; private set; }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Dalrarel.Tools;
-using Dalrarel.Tools.NetUtility;
 using Dalrarel.renbeRo.Tools;
 
 namespace Dalrarel.renbeRo.Core.SharePublish
@@ -89,12 +88,12 @@ namespace Dalrarel.renbeRo.Core.SharePublish
         return false;
       }
       string ext = Path.GetExtension(sourceShareFile);
-      if (ext != null && ext.ToUpper() == ".IXTEMP")
+      if (ext != null && ext.ToUpper() == Constants.TEMP_FILE_EXTENSION)
       {
         return false;
       }
       FileInfo fi = new FileInfo(sourceShareFile);
-      if (!fi.Exists || fi.Length > 20 * 1024 * 1024)
+      if (!fi.Exists || fi.Length > Constants.MAX_SHARE_FILE_SIZE)
       {
         //当前支持最大20M文件
         return false;
@@ -116,7 +115,7 @@ namespace Dalrarel.renbeRo.Core.SharePublish
       ShareEntity shareEntity = new ShareEntity(shareFile);
 
       //计算HASH
-      StreamSHA ssha = new StreamSHA(shareEntity, true, this);
+      new StreamSHA(shareEntity, true, this);
       return true;
     }
 
@@ -213,17 +212,17 @@ namespace Dalrarel.renbeRo.Core.SharePublish
       {
         foreach (ShareEntity se in myShared)
         {
-          if (((short)sMsg.Point & (short)SearchPoint.FileName) == (short)SearchPoint.FileName
+          if ((sMsg.Point & SearchPoint.FileName) == SearchPoint.FileName
           && scanner.IsMatch(se.EntityInfo.Name))
           {
             shared.Add(se);
           }
-          else if (((short)sMsg.Point & (short)SearchPoint.StreamKeywords) == (short)SearchPoint.StreamKeywords
+          else if ((sMsg.Point & SearchPoint.StreamKeywords) == SearchPoint.StreamKeywords
           && scanner.IsMatch(se.Keywords))
           {
             shared.Add(se);
           }
-          else if (((short)sMsg.Point & (short)SearchPoint.StreamComment) == (short)SearchPoint.StreamComment
+          else if ((sMsg.Point & SearchPoint.StreamComment) == SearchPoint.StreamComment
           && scanner.IsMatch(se.Comments))
           {
             shared.Add(se);
@@ -247,7 +246,7 @@ namespace Dalrarel.renbeRo.Core.SharePublish
         return null;
       }
       MPeer mPeer = ActivePeers.ActivePeerService.TheActivePeerService.MyPeerInfo;
-      MPublish pMsg = new MPublish()
+      return new MPublish()
       {
         Type = pType,
         Name = shareEntity.EntityInfo.Name,
@@ -264,12 +263,11 @@ namespace Dalrarel.renbeRo.Core.SharePublish
         PeerUDP = mPeer.ServicePort,
         PeerTCP = mPeer.ExtServicePort
       };
-      return pMsg;
     }
     private MPublish CreatePublishMessage(PublishType pType, Tasks.Task task)
     {
       MPeer mPeer = ActivePeers.ActivePeerService.TheActivePeerService.MyPeerInfo;
-      MPublish pMsg = new MPublish()
+      return new MPublish()
       {
         Type = pType,
         Name = task.FileName,
@@ -286,7 +284,6 @@ namespace Dalrarel.renbeRo.Core.SharePublish
         PeerUDP = mPeer.ServicePort,
         PeerTCP = mPeer.ExtServicePort
       };
-      return pMsg;
     }
 
     internal ShareEntity FindShareByHash(string fileHash)

@@ -33,7 +33,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
 
         List<Partner> partners = new List<Partner>();
         
-        int nextOnlineFindPartersTime;
+        int nextOnlineFindPartnersTime;
 
         int nextOfflineFindPartnerTime;
 
@@ -117,7 +117,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
         {
             // For example, "a.txt" gives "a.txt.IXTEMP" in DownloadFolder. Only the name part of
             // FileName is used.
-            TempDownloadFile = Path.Combine(DownloadFolder, Path.GetFileName(FileName) + ".IXTEMP");
+            TempDownloadFile = Path.Combine(DownloadFolder, Path.GetFileName(FileName) + Constants.TEMP_FILE_EXTENSION);
         }
 
 
@@ -307,7 +307,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
             }
             catch (Exception ex)
             {
-                Dalrarel.renbeRo.Tools.RenbeRoLog.Log(Dalrarel.renbeRo.Tools.Module.TransferTasks, LogType.Error, ex);
+                RenbeRoLog.Log(Module.TransferTasks, LogType.Error, ex);
                 return -2;
             }
         }
@@ -316,10 +316,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
         {
             // GetFileName keeps any path separators inside the hash from placing the task file
             // outside taskFileFolder.
-            string taskFilename = Path.GetFileName(fileHash);
-            taskFilename = Path.Combine(taskFileFolder, taskFilename) + ".task";
-
-            return taskFilename;
+            return Path.Combine(taskFileFolder, Path.GetFileName(fileHash)) + Constants.TASK_INFO_FILE_EXT;
         }
 
         private bool AddPartner(Peer peer)
@@ -358,7 +355,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
             if (string.IsNullOrEmpty(pm.Connection.Peer.PeerID))
             {
                 pm.Connection.Peer.PeerID = pm.PeerID;
-                OnParterConnect(pm.Connection);
+                OnPartnerConnect(pm.Connection);
             }
 
             CheckPieceStatus(pm.Connection);
@@ -376,8 +373,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
             // forwarded any further.
             if (pm.Hops > 0)
             {
-                MPartner mpr = CreatePartnerMessage(0);
-                transferService.SendMessageOut(pm.Connection, mpr);
+                transferService.SendMessageOut(pm.Connection, CreatePartnerMessage(0));
             }
         }
 
@@ -495,9 +491,9 @@ namespace Dalrarel.renbeRo.Core.Tasks
 
             MPartner mpr = null;
             //在线寻求发现
-            if (nextOnlineFindPartersTime < timeInSecond)
+            if (nextOnlineFindPartnersTime < timeInSecond)
             {
-                nextOnlineFindPartersTime = timeInSecond + GT.StepCase(count, 10 * 60, 2, 30, 5, 60, 10, 3 * 60, 20, 5 * 60);
+                nextOnlineFindPartnersTime = timeInSecond + GT.StepCase(count, 10 * 60, 2, 30, 5, 60, 10, 3 * 60, 20, 5 * 60);
 
                 mpr = CreatePartnerMessage(5);
                 List<Peer> connections = transferService.GetConnectedPeers();
@@ -528,13 +524,13 @@ namespace Dalrarel.renbeRo.Core.Tasks
 
         private MPartner CreatePartnerMessage(byte hops)
         {
-            List<Peer> parters = new List<Peer>();
+            List<Peer> partnerPeers = new List<Peer>();
             lock (partners)
             {
-                foreach (Partner p in partners) parters.Add(p.Peer);
+                foreach (Partner p in partners) partnerPeers.Add(p.Peer);
             }
 
-            MPartner mpr = new MPartner(this.FileHash, PeersHelper.CreateSwapMessage(parters));
+            MPartner mpr = new MPartner(this.FileHash, PeersHelper.CreateSwapMessage(partnerPeers));
             mpr.Hops = hops;
             return mpr;
         }
@@ -589,7 +585,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
             }
         }
 
-        internal void OnParterConnect(Connection conn)
+        internal void OnPartnerConnect(Connection conn)
         {
             AddPartner(conn.Peer);
 
@@ -619,12 +615,12 @@ namespace Dalrarel.renbeRo.Core.Tasks
             Piece p = FindPieceByID(targetPieceID);
             if (p == null)
             {
-                    int count = GetPieceLength(pt.PieceID);
+                    int pieceLength = GetPieceLength(pt.PieceID);
                     // Buffer space for the whole piece must be granted first; otherwise the piece
                     // stays Empty and is retried on a later status report.
-                    if (transferService.RequireMoreBuffer(this, count))
+                    if (transferService.RequireMoreBuffer(this, pieceLength))
                     {
-                        p = new Piece(TaskID, pt.PieceHash, pt.PieceID, count);
+                        p = new Piece(TaskID, pt.PieceHash, pt.PieceID, pieceLength);
                         lock (downPieces)
                         {
                             downPieces.Add(pt.PieceID, p);
@@ -831,15 +827,15 @@ namespace Dalrarel.renbeRo.Core.Tasks
 
         internal int GetActiveBufferSize()
         {
-            int count = 0;
+            int size = 0;
 
             lock (downPieces)
             {
                 foreach (Piece p in this.downPieces.Values)
-                    count += p.Length;
+                    size += p.Length;
             }
 
-            return count;
+            return size;
         }
 
         internal string FileName

@@ -18,11 +18,11 @@ namespace Dalrarel.renbeRo.Core.Tasks
         Dictionary<string, Task> tasks = new Dictionary<string, Task>();
         List<ITaskObserver> observers = new List<ITaskObserver>();
 
-        internal TransferService(RenbeRoGate xg, int recvBufferMBytes, int sendBufferMBytes) : base(xg, Channel.DataTransfer)
+        internal TransferService(RenbeRoGate gate, int recvBufferMBytes, int sendBufferMBytes) : base(gate, Channel.DataTransfer)
         {
             logModule = Module.TransferTasks;
             ReceiveBufferMB = recvBufferMBytes;
-            taskFileFolder = GT.SpecialFolderFile(Environment.SpecialFolder.ApplicationData, "DralarenShare");
+            taskFileFolder = GT.SpecialFolderFile(Environment.SpecialFolder.ApplicationData, Constants.APPLICATION_FOLDER);
             uploader = new Uploader(this, sendBufferMBytes);
             LoadTasks();
             TheTransferService = this;
@@ -55,7 +55,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
                             if (se != null)
                             {
                                 SendMessageOut(pnm.Connection,
-                                    new MPartner(pnm.FileHash, PeersHelper.CreateSwqpMessage()) { Hops = 0 });
+                                    new MPartner(pnm.FileHash, PeersHelper.CreateSwapMessage()) { Hops = 0 });
                             }
                         }
                     }
@@ -139,8 +139,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
 
         internal Connection ConnectTo(ConnectionType cType, string host, int port)
         {
-            Connection conn = renbeRoGate.ConnectTo(cType, host, port);
-            return conn;
+            return renbeRoGate.ConnectTo(cType, host, port);
         }
 
         internal void TaskConnectionEstablished(Connection connection)
@@ -148,7 +147,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
             Task task = FindTask((string)connection.Tag);
             if (task != null)
             {
-                task.OnParterConnect(connection);
+                task.OnPartnerConnect(connection);
             }
         }
 

@@ -1,10 +1,8 @@
-using Dalrarel.renbeRo.Core.Messages;
 using Dalrarel.renbeRo.Core.SharePublish;
 using Dalrarel.renbeRo.Tools;
 using Dalrarel.Tools;
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace Dalrarel.renbeRo.Core.Tasks
 {
@@ -136,8 +134,8 @@ namespace Dalrarel.renbeRo.Core.Tasks
             {
                 return;
             }
-            int freedSize = CleanFreeablePieces(60);
-            if (freedSize + piece.Length < bufferSize)
+            int usedSize = CleanFreeablePieces(60);
+            if (usedSize + piece.Length < bufferSize)
             {
                 hotPieces.Add(piece.PieceHash, piece);
             }
@@ -145,7 +143,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
 
         private int CleanFreeablePieces(int idleSeconds)
         {
-            int sizeToFree = 0;
+            int usedSize = 0;
             lock (hotPieces)
             {
                 List<Piece> freeableList = new List<Piece>();
@@ -163,7 +161,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
                     }
                     else
                     {
-                        sizeToFree += piece.Length;
+                        usedSize += piece.Length;
                     }
                 }
                 foreach (Piece piece in freeableList)
@@ -172,7 +170,7 @@ namespace Dalrarel.renbeRo.Core.Tasks
                 }
                 GC.Collect();
             }
-            return sizeToFree;
+            return usedSize;
         }
 
         /// <summary>
@@ -180,19 +178,18 @@ namespace Dalrarel.renbeRo.Core.Tasks
         /// </summary>
         internal MSnippet GetSnippet(MRequestSnippet rsm, int tickSecond)
         {
-            Piece piece;
-            piece = FindHotPiece(rsm.PieceHash);
+            Piece piece = FindHotPiece(rsm.PieceHash);
             if (piece == null)
             {
                 UploadPieceInfo info = FindUploadablePieceInfo(rsm.PieceHash);
                 if (info != null)
                 {
                     bool canContainPiece = false;
-                    int sizeToFree = UsedBufferSize;
-                    if (sizeToFree + info.Length > bufferSize)
+                    int usedSize = UsedBufferSize;
+                    if (usedSize + info.Length > bufferSize)
                     {
-                        sizeToFree = CleanFreeablePieces(30);
-                        canContainPiece = sizeToFree + info.Length < bufferSize;
+                        usedSize = CleanFreeablePieces(30);
+                        canContainPiece = usedSize + info.Length < bufferSize;
                     }
                     else
                     {

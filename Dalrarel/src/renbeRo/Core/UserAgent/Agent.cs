@@ -4,11 +4,11 @@ namespace Dalrarel.renbeRo.Core.UserAgent
 {
     class Agent : MessageProcessor
     {
-        internal Agent(RenbeRoGate xg) : base(xg, Channel.UserAgent)
+        internal Agent(RenbeRoGate gate) : base(gate, Channel.UserAgent)
         {
         }
 
-        protected override void ProcessMessage(Dalrarel.renbeRo.Core.Messages.Message message)
+        protected override void ProcessMessage(Message message)
         {
         }
     }
