@@ -43,8 +43,3 @@ namespace Dalrarel.Tools
         }
     }
 }
-
-// Gate、Objects和ShareManager引用的命名空间
-namespace Dalrarel.Tools.NetUtility
-{
-}
