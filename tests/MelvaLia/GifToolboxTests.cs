@@ -9,7 +9,7 @@ using MelvaLia.GifMaker;
 using Xunit;
 
 namespace Tests.MelvaLia {
-    // M3: GifToolbox.MakeGifImage as MainWindow.GenerateClick calls it (files in list order, gif name, repeat, delay).
+    // GifToolbox.MakeGifImage as MainWindow.GenerateClick calls it (files in list order, gif name, repeat, delay).
     public class GifToolboxTests : IDisposable {
         readonly string dir = Path.Combine(Path.GetTempPath(), "melvalia-" + Guid.NewGuid().ToString("N"));
 

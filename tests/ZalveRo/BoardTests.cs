@@ -8,7 +8,7 @@ using ZalveRo.Models;
 using Xunit;
 
 namespace Tests.ZalveRoTests {
-    // Z5: board rules, handicap placement, coordinate conversion, GTP reply parsing and the play history;
+    // Board rules, handicap placement, coordinate conversion, GTP reply parsing and the play history;
     // and the JSON reindenting.
     public class BoardTests {
         static Stone B(int x, int y) { return new Stone(PointStatus.Black, x, y); }

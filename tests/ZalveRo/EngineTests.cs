@@ -10,7 +10,7 @@ using ZalveRo.Models;
 using Xunit;
 
 namespace Tests.ZalveRoTests {
-    // Z2: the engine driver (EngineManager, EngineService, GoEngine, GtpProtocol, Pipe) against Debian's GNU Go,
+    // The engine driver (EngineManager, EngineService, GoEngine, GtpProtocol, Pipe) against Debian's GNU Go,
     // standing where EngineManager looks: Engines/gnugo/gnugo38.exe beside ZalveRo5.exe.
     public class EngineTests {
         static EngineTests() {
